@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace CyviMex.SV3G
+{
+    /// <summary>
+    /// Reads one software description; every required child must occur exactly once, and any
+    /// failure throws an XmlException that carries the element path and line.
+    /// </summary>
+    public class SW : BriviNo.ID_Texts<string, BriviNo.StrID>
+    {
+        public readonly string ID_Rodina;
+        public readonly string NazSW;
+        public readonly uint VerSW;
+        public readonly string Procesor;
+
+        public readonly List<int> Zoznam_StDGN = new List<int>(16);
+        public readonly List<int> Zoznam_CmdDGN = new List<int>(16);
+
+        public SW(XElement _element)
+            : base(_element)
+        {
+            ID_Rodina = _element.ThrowIfNotSingleElement("ID_Rodina").ThrowIfHasElements().Value;
+
+            NazSW = _element.ThrowIfNotSingleElement("NazSW").ThrowIfHasElements().Value;
+
+            VerSW = _element.ThrowIfNotSingleElement("VerSW").ThrowIfNotTryParseUint(true);
+
+            Procesor = _element.ThrowIfNotSingleElement("Procesor").ThrowIfHasElements().Value;
+
+            // The ID read by the base class must equal NazSW, an underscore and the parsed VerSW;
+            // parsing drops leading zeros and a plus sign, so "Foo_007" never matches a VerSW of
+            // "007" (VerSW becomes 7, giving "Foo_7").
+            if (!ID.Equals(NazSW + '_' + VerSW))
+                throw _element.MakeException("inconsistent ID, NazSW, VerSW: " + ID + "!=" + NazSW + '_' + VerSW);
+
+            // Both lists are optional, but once their container element is present it must hold at
+            // least one entry, and each entry must be a non-negative int with no child elements.
+            XElement z = _element.Element("Zoznam_StDGN");
+            if (z != null)
+                foreach (XElement u in z.ThrowIfNoElements("ID_StDGN"))
+                    Zoznam_StDGN.Add(u.ThrowIfNotTryParseInt(true, true));
+
+            z = _element.Element("Zoznam_CmdDGN");
+            if (z != null)
+                foreach (XElement u in z.ThrowIfNoElements("ID_CmdDGN"))
+                    Zoznam_CmdDGN.Add(u.ThrowIfNotTryParseInt(true, true));
+        }
+    }
+
+    internal static class _XElementExtensions
+    {
+        public static string GetAbsoluteXPath(this XElement _element)
+        {
+            if (_element == null)
+                throw new ArgumentNullException("_element");
+
+            // Ancestors() yields nearest first, so the list is reversed to build the path from the
+            // root down, e.g. "/root/SW[2]/VerSW".
+            return string.Concat(_element.Ancestors().Select(_e => GetRelativeXPath(_e)).Reverse().ToArray()) + GetRelativeXPath(_element);
+        }
+
+        public static string MakeExceptionMsg(this XElement _Element, string _ErrorStr)
+        {
+            IXmlLineInfo lineInfo = _Element;
+            // The line number is present only when the document was loaded with line info kept;
+            // otherwise the message shows just the path.
+            return "element " + _Element.GetAbsoluteXPath() + " " + (lineInfo.HasLineInfo() ? string.Format("at line {0}", lineInfo.LineNumber) : string.Empty) + ": \n " + _ErrorStr;
+        }
+
+        public static XmlException MakeException(this XElement _Element, string _ErrorStr, Exception _InnerException)
+        {
+            if (_InnerException != null)
+                return new XmlException(_Element.MakeExceptionMsg(_ErrorStr), _InnerException);
+            return new XmlException(_Element.MakeExceptionMsg(_ErrorStr));
+        }
+
+        public static XmlException MakeException(this XElement _Element, string _ErrorStr)
+        {
+            return _Element.MakeException(_ErrorStr, null);
+        }
+
+        public static T TryAndReThrowAsXmlException<T>(this XElement _Element, string _ErrorStr, Func<T> _Func)
+        {
+            try
+            {
+                return _Func();
+            }
+            catch (Exception e)
+            {
+                throw _Element.MakeException(_ErrorStr, e);
+            }
+        }
+
+        /// <summary>
+        /// Returns null both when the child is missing and when it occurs more than once, so
+        /// callers cannot tell these cases apart.
+        /// </summary>
+        public static XElement CheckIfSingleElement(this XElement _element, string _name)
+        {
+            using (IEnumerator<XElement> en = _element.Elements(_name).GetEnumerator())
+            {
+                if (!en.MoveNext())
+                    return null;
+                if (en.MoveNext())
+                    return null;
+                return en.Current;
+            }
+        }
+
+        /// <summary>
+        /// Stops after the second match, so it never enumerates all siblings just to count them.
+        /// </summary>
+        public static XElement ThrowIfNotSingleElement(this XElement _element, string _name)
+        {
+            using (IEnumerator<XElement> en = _element.Elements(_name).GetEnumerator())
+            {
+                if (!en.MoveNext())
+                    throw _element.MakeException("no " + _name + " elements");
+                if (en.MoveNext())
+                    throw _element.MakeException("too many " + _name + " elements");
+                return en.Current;
+            }
+        }
+
+        public static IEnumerable<XElement> ThrowIfNoElements(this XElement _element, string _name)
+        {
+            // Materialised so the emptiness test and the caller's loop do not enumerate the
+            // children twice.
+            XElement[] elements = _element.Elements(_name).ToArray();
+            if (!elements.Any())
+                throw _element.MakeException("no elements " + _name);
+            return elements;
+        }
+
+        public static XElement ThrowIfHasElements(this XElement _element)
+        {
+            if (_element.HasElements)
+                throw _element.MakeException("unexpected elements");
+            return _element;
+        }
+
+        public static XAttribute ThrowIfNoAttribute(this XElement _element, string _s, bool CheckEmpty)
+        {
+            XAttribute attribute = _element.Attribute(_s);
+            if (attribute == null)
+                throw _element.MakeException("no attribute " + _s);
+            if (CheckEmpty && string.IsNullOrEmpty(attribute.Value))
+                throw _element.MakeException("empty attribute " + _s);
+            return attribute;
+        }
+
+        public static uint ThrowIfNotTryParseUint(this XElement _element, bool _TestNoElements)
+        {
+            uint value;
+            if (!uint.TryParse(_element.GetValueWithoutElements(_TestNoElements), out value))
+                throw _element.MakeException("error parsing uint");
+            return value;
+        }
+
+        public static int ThrowIfNotTryParseInt(this XElement _element, bool _NonNegative, bool _TestNoElements)
+        {
+            int value;
+            if (!int.TryParse(_element.GetValueWithoutElements(_TestNoElements), out value))
+                throw _element.MakeException("error parsing int");
+            if (_NonNegative && value < 0)
+                throw _element.MakeException("int<0");
+            return value;
+        }
+
+        public static uint ThrowIfNotTryParseUintAttribute(this XElement _element, string _attribute)
+        {
+            uint value;
+            if (!uint.TryParse(_element.ThrowIfNoAttribute(_attribute, false).Value, out value))
+                throw _element.MakeException("error parsing uint attribute " + _attribute);
+            return value;
+        }
+
+        public static int ThrowIfNotTryParseIntAttribute(this XElement _element, string _attribute, bool _NonNegative)
+        {
+            int value;
+            if (!int.TryParse(_element.ThrowIfNoAttribute(_attribute, false).Value, out value))
+                throw _element.MakeException("error parsing int attribute " + _attribute);
+            if (_NonNegative && value < 0)
+                throw _element.MakeException("int<0");
+            return value;
+        }
+
+        /// <summary>
+        /// Without the child check, only direct text nodes are joined and text inside child
+        /// elements is ignored; with it, any child element throws.
+        /// </summary>
+        private static string GetValueWithoutElements(this XElement _element, bool _TestNoElements)
+        {
+            if (!_TestNoElements)
+                return string.Concat(_element.Nodes().OfType<XText>().Select(_t => _t.Value));
+            return _element.ThrowIfHasElements().Value;
+        }
+
+        /// <summary>
+        /// Positions are 1-based and counted only among siblings with the same name; a single such
+        /// sibling gets no index.
+        /// </summary>
+        internal static string GetIndexSuffix(XElement _element)
+        {
+            if (_element.Parent == null)
+                return "";
+
+            XElement[] siblings = _element.Parent.Elements(_element.Name).ToArray();
+            if (siblings.Length == 1)
+                return "";
+
+            int index = 1;
+            foreach (XElement sibling in siblings)
+            {
+                if (ReferenceEquals(sibling, _element))
+                    return "[" + index + "]";
+                index++;
+            }
+            // Reached only if the element is not among its parent's children of its name.
+            throw new InvalidOperationException("element has been removed from its parent.");
+        }
+
+        internal static string GetRelativeXPath(XElement _element)
+        {
+            if (_element == null)
+                throw new ArgumentNullException("_element");
+            return "/" + _element.Name.LocalName + GetIndexSuffix(_element);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace CyviMex.Scripting
+{
+  public class LVariable<T> : LVariable_Base where T : struct
+  {
+    private readonly Values.IValueO<T> Value;
+
+    public override int GetValue()
+    {
+      return (this.Value ?? throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, (object) this.Name))).ValueInt;
+    }
+
+    public override void SetValue(int _val)
+    {
+      // Checked before writing so a missing source raises a named error instead of a null
+      // reference.
+      if ((object) this.Value == null)
+        throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, (object) this.Name));
+      this.Value.ValueInt = _val;
+    }
+  }
+}

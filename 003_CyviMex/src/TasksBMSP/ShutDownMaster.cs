@@ -1,0 +1,259 @@
+using ATM_Lib.BMSP;
+using BriviNo.Util;
+using System;
+using System.Diagnostics;
+using System.Threading;
+
+namespace CyviMex.TasksBMSP
+{
+    /// <summary>
+    /// Asks the bus master to shut down through a timed REQ session, moving NotStarted, Starting,
+    /// QuerySent, RequestSent, Done on bus callbacks.
+    /// </summary>
+    public class ShutDownMaster : IDisposable
+    {
+        public readonly Comm_BMSP CommBMSP;
+
+        public Session_BMSP SessionX99 { get; private set; }
+
+        public ShutDownMasterResult Result { get; private set; }
+
+        /// <summary>
+        /// Having no master counts as shut down too.
+        /// </summary>
+        public bool IsMasterShutDown
+        {
+            get
+            {
+                return
+                        State == ShutDownMasterState.Done
+                    && (
+                           Result == ShutDownMasterResult.MasterShutDownOK
+                        || Result == ShutDownMasterResult.NoMaster
+                       );
+            }
+        }
+
+        /// <summary>
+        /// Overall limit in ms; StartingTimeout is how long the bus may stay out of Processing
+        /// before assuming no master.
+        /// </summary>
+        private const long Timeout = 5000;
+        private const long StartingTimeout = 2000;
+
+        private X99 X99A, X99B;
+
+        private volatile ShutDownMasterState __PROPERTY_State;
+
+        private readonly Stopwatch Stopwatch = new Stopwatch();
+        private readonly IncrementalStopwatch IncrementalStopwatch = new IncrementalStopwatch();
+
+        private readonly System.Threading.ManualResetEventSlim EventDone = new System.Threading.ManualResetEventSlim();
+        private object LockObject = new object();
+
+        public event EventHandler Done;
+
+        public ShutDownMaster(Comm_BMSP _Comm_BMSP)
+        {
+            CommBMSP = _Comm_BMSP;
+        }
+
+        public void Start(Session_BMSP _Session_BMSP)
+        {
+            // A restart first ends the running attempt as Cancelled, which also fires Done.
+            if (State != ShutDownMasterState.NotStarted)
+            {
+                Cancel();
+            }
+
+            State = ShutDownMasterState.Starting;
+            Result = ShutDownMasterResult.Processing;
+
+            IncrementalStopwatch.Restart();
+
+            SessionX99 = _Session_BMSP;
+
+            if (SessionX99 == null)
+            {
+                // With no session given, one is created addressed to an invalid node; the real
+                // master id is set once the bus is processing.
+                SessionX99 = CommBMSP.AddSession(EPacketType.REQ, 0, NodeID.Invalid, CommBMSP.MyID, 10, true, new X99(), new X99());
+            }
+
+            X99A = (X99)SessionX99.ObjectDataIn;
+            X99B = (X99)SessionX99.ObjectDataOut;
+
+            // The session stays disabled until the first Processing callback so no request leaves
+            // before the target is known.
+            SessionX99.Enabled = false;
+            SessionX99.SetErrorHandling(1, 32, 32, 32);
+
+            X99B.Value = 0;
+            X99B.pEnF = false;
+
+            CommBMSP.ProcessPacketTimeout = 100;
+            CommBMSP.ProcessPacket += CommBMSP_ProcessPacket;
+            CommBMSP.ProcessState += CommBMSP_ProcessState;
+
+            Stopwatch.Restart();
+
+            EventDone.Reset();
+        }
+
+        public void Cancel()
+        {
+            OnDone(ShutDownMasterResult.Cancelled);
+        }
+
+        /// <summary>
+        /// Blocks with no limit if Start was never called or no callback arrives.
+        /// </summary>
+        public void WaitForDone()
+        {
+            EventDone.Wait();
+        }
+
+        public bool WaitForDone(int _TimoutMS)
+        {
+            return EventDone.Wait(_TimoutMS);
+        }
+
+        public void Dispose()
+        {
+            Done = null;
+            Detach();
+            EventDone.Dispose();
+        }
+
+        protected virtual void OnDone(ShutDownMasterResult _Result)
+        {
+            Trace.WriteLine(
+                $"{IncrementalStopwatch.Increment()} ShutDownMaster.OnDone: State: {State}, Result:{_Result}");
+
+            // Handlers are detached before Done fires, so no callback can run the state machine
+            // again.
+            Result = _Result;
+
+            Detach();
+
+            // Clears the request flags so the session stops asking for shutdown.
+            X99B.EnPrSlave = false;
+            X99B.pEnF = false;
+
+            State = ShutDownMasterState.Done;
+
+            Done?.Invoke(this, EventArgs.Empty);
+            EventDone.Set();
+        }
+
+        private ShutDownMasterState State
+        {
+            get => __PROPERTY_State;
+            set
+            {
+                lock (LockObject)
+                {
+                    __PROPERTY_State = value;
+                }
+            }
+        }
+
+        private void Detach()
+        {
+            CommBMSP.ProcessPacket -= CommBMSP_ProcessPacket;
+            CommBMSP.ProcessState -= CommBMSP_ProcessState;
+        }
+
+        internal enum ShutDownMasterState
+        {
+            NotStarted = 0,
+            Starting   = 1,
+            QuerySent  = 2,
+            RequestSent= 3,
+            Done       = 4,
+        }
+
+        private void CommBMSP_ProcessState(EState _State)
+        {
+            CommBMSP_ProcessPacket();
+        }
+
+        /// <summary>
+        /// Runs under LockObject so packet and state callbacks cannot advance the state at the same
+        /// time.
+        /// </summary>
+        private void CommBMSP_ProcessPacket()
+        {
+            lock (LockObject)
+            {
+                if (CommBMSP.State == EState.Processing)
+                {
+                    switch (State)
+                    {
+                        case ShutDownMasterState.Starting:
+                            {
+                                SessionX99.Enabled = true;
+                                SessionX99.Served = false;
+                                SessionX99.srcNodeAll = CommBMSP.MasterID;
+
+                                X99B.pEnF = false;
+                                X99B.Value = 0;
+
+                                State = ShutDownMasterState.QuerySent;
+                            }
+                            break;
+
+                        case ShutDownMasterState.QuerySent:
+                            {
+                                if (SessionX99.Served && !SessionX99.Error)
+                                {
+                                    // The master must reply with both flags set to show it can
+                                    // take the request; otherwise it is reported as unsupported.
+                                    if (!X99A.pEnF || !X99A.EnPrSlave)
+                                    {
+                                        OnDone(ShutDownMasterResult.NotSupported);
+                                        return;
+                                    }
+
+                                    X99B.pEnF = true;
+                                    X99B.EnPrSlave = true;
+
+                                    State = ShutDownMasterState.RequestSent;
+                                }
+                            }
+                            break;
+                    }
+                }
+                else
+                {
+                    switch (State)
+                    {
+                        case ShutDownMasterState.Starting:
+                            {
+                                if (Stopwatch.ElapsedMilliseconds > StartingTimeout)
+                                {
+                                    OnDone(ShutDownMasterResult.NoMaster);
+                                    return;
+                                }
+                            }
+                            break;
+
+                        // Leaving Processing after the request was sent is taken as the master
+                        // having shut down.
+                        case ShutDownMasterState.RequestSent:
+                            {
+                                OnDone(ShutDownMasterResult.MasterShutDownOK);
+                                return;
+                            }
+                    }
+                }
+
+                // Checked on every callback in any state not already finished above.
+                if (Stopwatch.ElapsedMilliseconds > Timeout)
+                {
+                    OnDone(ShutDownMasterResult.Timeout);
+                }
+            }
+        }
+    }
+}
