@@ -1,0 +1,4 @@
+using Xunit;
+
+// Mono's WinForms crashes when test classes run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
