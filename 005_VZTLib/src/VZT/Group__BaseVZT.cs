@@ -1,14 +1,10 @@
 using System.Drawing;
 using BriviNo;
-using BriviNo.CLASSHELPER;
-using BriviNo.MAP.MAP_CASCView;
 using BriviNo.MAP.MAP_Module;
-using BriviNo.MAP.MAP_Scripting;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using TypeText = BriviNo.MAP.MAP_Logging.ILogText.ENType;
-using BriviNo.MAP;
+using MAP_Module = BriviNo.MAP.MAP_Module;
 
 namespace VZT_Lib.VZT
 {
