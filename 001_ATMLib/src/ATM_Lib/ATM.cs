@@ -21,7 +21,8 @@ namespace ATM_Lib
             Ft2232C,
             Ft232R,
             Ft2232H,
-            Ft4232H
+            Ft4232H,
+            D_ATM_SPI
         };
 
         /// <summary>
@@ -96,6 +97,44 @@ namespace ATM_Lib
         [System.Reflection.DefaultMember("Item")]
         public class _InfoList : List<_Info>
         {
+            /// <summary>
+            /// Replaces the contents with the devices the driver lists now; false when the list
+            /// cannot be read.
+            /// </summary>
+            [return: MarshalAs(UnmanagedType.U1)]
+            public unsafe Boolean Get()
+            {
+                Clear();
+                UInt32 n;
+                _ft_device_list_info_node* list = C_Helper.GetDeviceList(&n);
+                if (list == null)
+                {
+                    return false;
+                }
+                for (UInt32 i = 0; i < n; i++)
+                {
+                    Add(new _Info(&list[i]));
+                }
+                C_Helper.FreeMemory((SByte*)list);
+                return true;
+            }// Get() { }
+
+            /// <summary>
+            /// Keeps the devices of the given type.
+            /// </summary>
+            public void FilterType(E_FT_DEVICE _type)
+            {
+                RemoveAll(new _Filter(_type, 0, null, null).IsMatchType);
+            }// FilterType() { }
+
+            /// <summary>
+            /// Keeps the devices whose description starts with one of the names.
+            /// </summary>
+            public void FilterName(String[] _FilterName)
+            {
+                RemoveAll(new _Filter(E_FT_DEVICE.eFTD_UNKNOWN, 0, _FilterName, null).IsMatchName);
+            }// FilterName() { }
+
             public struct _Filter
             {
                 private E_FT_DEVICE type;
@@ -162,6 +201,10 @@ namespace ATM_Lib
         /// </summary>
         public class Com_SPI : SpiDevice
         {
+            public Com_SPI(String _CableSN)
+                : base(_CableSN)
+            {
+            }
             public enum EMode : uint
             {
                 eM_none,
@@ -211,6 +254,22 @@ namespace ATM_Lib
                 C_Helper.SpiSetMicroPause((FTDI.CSPI*)m_comm, _MicroPause);
                 GC.KeepAlive(this);
             }
+
+            /// <summary>
+            /// Reads buf.Length bytes from address _Adr of command _Cmd of the SPI device _DevIdx into
+            /// buf; _n is the number of attempts. False when the device does not answer.
+            /// </summary>
+            [return: MarshalAs(UnmanagedType.U1)]
+            public unsafe Boolean SPILIB_DoPacket(Byte _DevIdx, Byte _Cmd, UInt16 _Adr, ref Byte[] _buf, UInt32 _n)
+            {
+                Boolean _b;
+                fixed (Byte* p = _buf)
+                {
+                    _b = C_Helper.SpiDoPacket((FTDI.CSPI*)m_comm, _DevIdx, _Cmd, _Adr, p, (UInt32)_buf.Length, _n);
+                }
+                GC.KeepAlive(this);
+                return _b;
+            }// SPILIB_DoPacket() { }
 
             [return: MarshalAs(UnmanagedType.U1)]
             public unsafe Boolean SetParams(UInt16 _ClockDiv, EMode _mode)
@@ -354,6 +413,23 @@ namespace ATM_Lib
             /// </summary>
             public unsafe FTDI.CATM.Rs485Handle* m_comm;
 
+            /// <summary>
+            /// Opens the RS485 channel (B) of the cable; IsOpened tells whether it succeeded.
+            /// </summary>
+            public unsafe Rs485Device(String _CableSN)
+            {
+                CableSN = _CableSN;
+                m_comm = C_Helper.Rs485Open(_CableSN);
+                GC.KeepAlive(this);
+            }// Rs485Device() { }
+
+            public unsafe void ReleaseComm()
+            {
+                C_Helper.BaseRelease((FTDI.CBase*)m_comm);
+                m_comm = null;
+                GC.KeepAlive(this);
+            }// ReleaseComm() { }
+
             private void _Dispose()
             {
                 ReleaseComm();
@@ -454,6 +530,23 @@ namespace ATM_Lib
             /// calls.
             /// </summary>
             public unsafe FTDI.CATM.SpiHandle* m_comm;
+
+            /// <summary>
+            /// Opens the SPI channel (A) of the cable; IsOpened tells whether it succeeded.
+            /// </summary>
+            public unsafe SpiDevice(String _CableSN)
+            {
+                CableSN = _CableSN;
+                m_comm = C_Helper.SpiOpen(_CableSN);
+                GC.KeepAlive(this);
+            }// SpiDevice() { }
+
+            public unsafe void ReleaseComm()
+            {
+                C_Helper.BaseRelease((FTDI.CBase*)m_comm);
+                m_comm = null;
+                GC.KeepAlive(this);
+            }// ReleaseComm() { }
 
             #region foundation
             public unsafe Boolean IsOpened

@@ -190,6 +190,31 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		se();
 	}
 
+	/// <summary>
+	/// Stops the bus and frees the native object; later calls find m_bmsp null.
+	/// </summary>
+	private unsafe void se()
+	{
+		BMSP_Wrapper* ptr = m_bmsp;
+		if (ptr != null)
+		{
+			m_bmsp = null;
+			Module1.delete(ptr, 400u);
+		}
+		GC.KeepAlive(this);
+	}
+
+	/// <summary>
+	/// Description prefixes of the cables the bus may open (null: any).
+	/// </summary>
+	public string[] DeviceFilterName { get; set; }
+
+	/// <summary>
+	/// Serial number (without channel letter) of the cable the bus opens; the bus moves to another
+	/// cable when this changes. Null or empty: the first free cable.
+	/// </summary>
+	public string DeviceFilterSN { get; set; }
+
 	public unsafe void SetDefault_Session_ErrorHandling(uint _inc, uint _dec, uint _max, uint _act)
 	{
 		// Offset 232 into the 400-byte block is read as the session array. Every session-related

@@ -73,4 +73,26 @@ namespace ATM_Lib.BMSP
             return ((Byte)node).IsGroup();
         }
     }// class NodeID
+
+    /// <summary>
+    /// Node ID ranges: 0 invalid, 1..31 masters, 32..127 serial slaves, 128..191 parallel slaves,
+    /// 192..223 random numbers, 224..254 groups, 255 broadcast.
+    /// </summary>
+    public static class ExtensionsNodeID
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static Boolean IsMaster(this Byte _node) => _node >= 0x01 && _node <= 0x1F;
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static Boolean IsSSlave(this Byte _node) => _node >= 0x20 && _node <= 0x7F;
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static Boolean IsDSlave(this Byte _node) => _node >= 0x80 && _node <= 0xBF;
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static Boolean IsRandom(this Byte _node) => _node >= 0xC0 && _node <= 0xDF;
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static Boolean IsGroup(this Byte _node) => _node >= 0xE0 && _node <= 0xFE;
+    }// class ExtensionsNodeID
 }
