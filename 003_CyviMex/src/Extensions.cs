@@ -7,7 +7,7 @@ namespace CyviMex
 {
     namespace Extensions
     {
-        using ATM_Lib.ATM;
+        using static ATM_Lib.ATM;
         using ATM_Lib.BMSP;
 
         public static class Extensions_Comm_BMSP

@@ -1,4 +1,4 @@
-using ATM_Lib.ATM;
+using static ATM_Lib.ATM;
 using ATM_Lib.BMSP;
 using BriviNo.Extensions;
 using CyviMex.Extensions;

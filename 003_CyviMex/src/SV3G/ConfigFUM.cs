@@ -91,8 +91,8 @@ namespace CyviMex.SV3G {
                 return (tmp.ConvertToNullable<ushort>(), ignore);
             });
 
-            CfgAStId = _Element.TryAndReThrowAsXmlException("error processing attribute CfgAStId", () => _Element.ThrowIfNoAttribute("").Value.DashToEmpty().ConvertToNullable<ushort>());
-            CfgKStId = _Element.TryAndReThrowAsXmlException("error processing attribute CfgKStId", () => _Element.ThrowIfNoAttribute("").Value.DashToEmpty().ConvertToNullable<ushort>());
+            CfgAStId = _Element.TryAndReThrowAsXmlException("error processing attribute CfgAStId", () => _Element.ThrowIfNoAttribute("CfgAStId").Value.DashToEmpty().ConvertToNullable<ushort>());
+            CfgKStId = _Element.TryAndReThrowAsXmlException("error processing attribute CfgKStId", () => _Element.ThrowIfNoAttribute("CfgKStId").Value.DashToEmpty().ConvertToNullable<ushort>());
 
             var CfgSpecString = _Element.ThrowIfNoAttribute("CfgSpec").Value.DashToEmpty();
             (CfgSpec, IgnoreChecksumCfgSpec) = _Element.TryAndReThrowAsXmlException("error processing attribute CfgSpec", () => {

@@ -1,4 +1,3 @@
-using ATM_Lib;
 using BriviNo.Extensions;
 using CyviMex.Extensions;
 using System;

@@ -2,14 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace CyviMex.SV3G {
-	public interface IID<T_ID> {
-		T_ID ID { get; }
-	}
-
-	public interface IParent<TParent> {
-		TParent Parent { get; }
-	}
-
 	/// <summary>
 	/// Dictionary keyed by each item's own ID. Only this assembly can add to it.
 	/// </summary>

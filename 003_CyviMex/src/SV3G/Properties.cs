@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Xml.Linq;
 
-using BriviNo.Telegram.CHBMSP;
 
 using ATM_Lib.BMSP;
 

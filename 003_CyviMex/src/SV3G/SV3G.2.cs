@@ -10,7 +10,7 @@ namespace CyviMex.SV3G
     /// Reads one software description; every required child must occur exactly once, and any
     /// failure throws an XmlException that carries the element path and line.
     /// </summary>
-    public class SW : BriviNo.ID_Texts<string, BriviNo.StrID>
+    public class SW : ID_Texts<string, StrID>
     {
         public readonly string ID_Rodina;
         public readonly string NazSW;
@@ -143,12 +143,12 @@ namespace CyviMex.SV3G
             return _element;
         }
 
-        public static XAttribute ThrowIfNoAttribute(this XElement _element, string _s, bool CheckEmpty)
+        public static XAttribute ThrowIfNoAttribute(this XElement _element, string _s, bool cs = false)
         {
             XAttribute attribute = _element.Attribute(_s);
             if (attribute == null)
                 throw _element.MakeException("no attribute " + _s);
-            if (CheckEmpty && string.IsNullOrEmpty(attribute.Value))
+            if (cs && string.IsNullOrEmpty(attribute.Value))
                 throw _element.MakeException("empty attribute " + _s);
             return attribute;
         }
@@ -161,12 +161,16 @@ namespace CyviMex.SV3G
             return value;
         }
 
-        public static int ThrowIfNotTryParseInt(this XElement _element, bool _NonNegative, bool _TestNoElements)
+        public static int ThrowIfNotTryParseInt(this XElement _element, bool cs, bool _TestNoElements = true, bool shex = false)
         {
             int value;
-            if (!int.TryParse(_element.GetValueWithoutElements(_TestNoElements), out value))
+            string text = _element.GetValueWithoutElements(_TestNoElements).Trim();
+            // With shex, text starting with 0x is read as hex, e.g. "0x1F" gives 31.
+            if (!(shex && text.StartsWith("0x", StringComparison.OrdinalIgnoreCase)
+                ? int.TryParse(text.Substring(2), System.Globalization.NumberStyles.AllowHexSpecifier, null, out value)
+                : int.TryParse(text, out value)))
                 throw _element.MakeException("error parsing int");
-            if (_NonNegative && value < 0)
+            if (cs && value < 0)
                 throw _element.MakeException("int<0");
             return value;
         }
@@ -179,7 +183,7 @@ namespace CyviMex.SV3G
             return value;
         }
 
-        public static int ThrowIfNotTryParseIntAttribute(this XElement _element, string _attribute, bool _NonNegative)
+        public static int ThrowIfNotTryParseIntAttribute(this XElement _element, string _attribute, bool _NonNegative = false)
         {
             int value;
             if (!int.TryParse(_element.ThrowIfNoAttribute(_attribute, false).Value, out value))

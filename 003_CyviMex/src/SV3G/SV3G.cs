@@ -13,7 +13,6 @@ using System.Xml.Linq;
 
 using BriviNo.MAP;
 using BriviNo.MAP.MAP_Module;
-using BriviNo.Telegram.CHBMSP;
 
 using ATM_Lib.BMSP;
 

@@ -1,10 +1,17 @@
 using System;
+using System.Windows.Forms;
 
 namespace CyviMex.Scripting
 {
   public class LVariable<T> : LVariable_Base where T : struct
   {
     private readonly Values.IValueO<T> Value;
+
+    public LVariable(string _Name, Values.IValueO<T> _Value, int? _DefaultValue, Control _MainCtrlGUI, params Control[] _CtrlGUI)
+      : base(_Name, _DefaultValue, _MainCtrlGUI, _CtrlGUI)
+    {
+      this.Value = _Value;
+    }
 
     public override int GetValue()
     {

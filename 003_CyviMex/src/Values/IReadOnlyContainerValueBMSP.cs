@@ -1,4 +1,4 @@
-using ATM_Lib.ATM;
+using static ATM_Lib.ATM;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;

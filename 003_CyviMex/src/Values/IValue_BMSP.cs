@@ -1,4 +1,4 @@
-using ATM_Lib.ATM;
+using static ATM_Lib.ATM;
 
 #nullable enable
 namespace CyviMex.Values

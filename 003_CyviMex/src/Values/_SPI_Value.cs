@@ -1,10 +1,11 @@
 using ATM_Lib;
-using ATM_Lib.ATM;
+using static ATM_Lib.ATM;
 using BriviNo.Extensions;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.InteropServices;
+using VarComDef = ATM_Lib.VarComDef;
 
 namespace CyviMex.Values
 {
