@@ -73,7 +73,7 @@ namespace VZT_Lib.VZT
         /// Node IDs of the master (the form's InitMaster) and of the VZT unit.
         /// </summary>
         public const byte NodeID_Master = 30;
-        public const byte NodeID_VZT = 40;
+        public const byte NodeID_VZT = 0x40;
         private const uint IndexStatus = 0, IndexType = 2;
         private const int DataLength = 14;
         private const ushort StatusRun = 5;
