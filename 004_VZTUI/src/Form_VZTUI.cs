@@ -6,7 +6,6 @@ using CyviMex;
 using CyviMex.Extensions;
 using CyviMex.Scripting;
 using CyviMex.Values;
-using CyviMex.Values.Extensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,6 +17,7 @@ using System.Threading;
 using System.Windows.Forms;
 using VZT_Lib.Controls;
 using VZT_Lib.VZT;
+using MAP_Module = BriviNo.MAP.MAP_Module;
 using static CyviMex.Scripting.Collection;
 
 namespace VZTUI {
@@ -97,6 +97,8 @@ namespace VZTUI {
             this.Scripts.ScriptPause += this.Scripts_ScriptPaused;
             this.Scripts.ScriptUpdateProgress += this.Scripts_ScriptUpdateProgress;
             this.Scripts.ScriptUpdateTime += this.Scripts_ScriptUpdateTime;
+            this.Scripts.ScriptStepStart += this.Scripts_ScriptStepStart;
+            this.Scripts.ScriptStepEnd += this.Scripts_ScriptStepEnd;
 
             // Starts in the stopped state: the script list and Run are enabled, and Stop and Pause
             // are disabled.
@@ -430,7 +432,7 @@ namespace VZTUI {
                         }
                     }
                     void ShowStatus() {
-                        CyviMex.SV3G.Napoveda.Hodnota r = MAP_Dll.SV3G.Napovedy.GetHodnota("StatusModul", (int)this.CommVZT.Status);
+                        CyviMex.SV3G.Napoveda.Hodnota r = MAP_Dll.SV3G.Napovedy.GetHodnota("StatusModul", (int)this.CommVZT.Status, MAP_Dll.Rights, null);
                         // Appends the localized text when there is one, so status 5 with text
                         // "Run" reads "5: Run" and with no text reads "5".
                         this.labelTS_StateVZT.Text = $"{this.CommVZT.Status}{((string.IsNullOrEmpty(r?.LngText(MAP_Dll.LangID))) ? "" : ": " + r.LngText(MAP_Dll.LangID))}";

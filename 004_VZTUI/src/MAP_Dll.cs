@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using BriviNo.Extensions;
-using BriviNo.MAP.Languages;
+using static BriviNo.MAP.Languages;
 using BriviNo.MAP.MAP_Module;
 using CyviMex.SV3G;
 using InterfaceMAP = BriviNo.MAP.MAP_Module.InterfaceMAP;
@@ -48,9 +48,9 @@ namespace VZTUI
 
 		public static FormBase MainForm => Context.MainForm;
 
-		public static Icon MirelIcon => Context.MirelIcon;
+		public static Icon MirelIcon => Context.TalmenexIcon;
 
-		public static Bitmap MirelBitmap => Context.MirelBitmap;
+		public static Bitmap MirelBitmap => Context.TalmenexBitmap;
 
 
 		private static FormBase ModuleSpecific_GetMainForm()
@@ -100,7 +100,7 @@ namespace VZTUI
 		public static void LogException(String _Msg, Exception _E)
 		{
 			// A null or empty message is logged as "Exception".
-			InterfaceMAP.LogNewLineStr(Name + ": " + (!String.IsNullOrEmpty(_Msg) ? _Msg : "Exception") + " " + _Exception.MakeLogString(_E, true));
+			InterfaceMAP.LogNewLineStr(Name + ": " + (!String.IsNullOrEmpty(_Msg) ? _Msg : "Exception") + " " + BriviNo.Extensions._Exception.MakeLogString(_E, true));
 		}
 
 
