@@ -149,7 +149,8 @@ namespace BriviNo.Extensions
         internal static void RunUpdater(this Control uiElement, Action updater, bool checkHandleCreated, out Exception _UpdaterException)
         {
             _UpdaterException = null;
-            RunUpdater( uiElement, updater, checkHandleCreated );
+            try { RunUpdater( uiElement, updater, checkHandleCreated ); }
+            catch( Exception E ) { _UpdaterException = E; }
         }
 
         internal static void InvokeUpdater(this Control uiElement, Action updater, bool checkHandleCreated)

@@ -107,7 +107,7 @@ namespace BriviNo.Extensions
                     return num.ToString ( format );
                 }
 
-                // Digits 3 and 4 are the country code; 123456789012 gives 56.
+                // Digits 3 and 4 are the country code; 123456789012 gives 34.
                 int country = ( int ) ( num / 100000000UL % 100UL );
                 // Drops the trailing check digit.
                 num /= 10UL;

@@ -22,7 +22,7 @@ namespace BriviNo.MAP
 
 		public const string FileName = "Tables.ini";
 
-		private static readonly Lazy<TablesIni> _Instance = new Lazy<TablesIni>(() => new TablesIni(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FileName)));
+		private static readonly Lazy<TablesIni> _Instance = new Lazy<TablesIni>(() => new TablesIni(Path.Combine(Path.GetDirectoryName(typeof(TablesIni).Assembly.Location) ?? string.Empty, FileName)));
 
 		public static TablesIni Instance => _Instance.Value;
 

@@ -130,10 +130,14 @@ namespace BriviNo.MAP.MAP_Module
                             item.Action();
                         else
                         if (item.Task != null)
+                        {
+                            // Suppressed before the await, while the key event is still handled.
+                            e.SuppressKeyPress = true;
                             await item.Task();
+                        }
                         else
                             break;
-                        // The key press is suppressed only after a handler ran. An entry with
+                        // The key press is suppressed once a handler runs. An entry with
                         // neither handler falls through to base.OnKeyDown.
                         e.SuppressKeyPress = true;
                         return;

@@ -70,7 +70,10 @@ namespace BriviNo.MAP.MAP_Module
 				InterfaceMAP.LogNewLineStr("no parse time");
 				return false;
 			}
-			DateTime TimeUTC = _DateTime.FromUnixTime(TimeUnixLong ^ TimeMask);
+			// A time outside DateTime's range counts as out of range, not as a crash.
+			DateTime TimeUTC = DateTime.MinValue;
+			try { TimeUTC = _DateTime.FromUnixTime(TimeUnixLong ^ TimeMask); }
+			catch (ArgumentOutOfRangeException) { }
 			double DeltaSeconds = (DateTime.UtcNow - TimeUTC).TotalSeconds;
 			if (!(0 < DeltaSeconds && DeltaSeconds < 60))
 			{
