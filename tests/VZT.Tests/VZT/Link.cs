@@ -93,6 +93,7 @@ namespace VZT.Tests.VZT
             Comm.Close();
             Comm.Dispose();
             Form.Dispose();
+            Environment.SetEnvironmentVariable("ATM_CABLES", null);
             Bus.VZT.PowerOn();
         }
     }
