@@ -190,7 +190,7 @@ namespace ATM_Native
     {
         private readonly Comm_BMSP Owner;
         private readonly List<Session> Sessions = new List<Session>();
-        private Thread Thread;
+        private volatile Thread Thread;
         private volatile Boolean Stopping;
         public UInt32[] DefaultErrorHandling = { 1, 1, 1, 1 };
         public volatile Boolean Master, Initializing, Paused, ProcessConnectEnabled = true, ProcessStateEnabled = true;
@@ -264,6 +264,7 @@ namespace ATM_Native
         public Boolean Close()
         {
             Thread t = Thread;
+            Thread = null;
             Stopping = true;
             if (t == null)
             {
@@ -274,7 +275,6 @@ namespace ATM_Native
             {
                 t.Join(1000);
             }
-            Thread = null;
             Release();
             try
             {
@@ -338,11 +338,14 @@ namespace ATM_Native
             return true;
         }
 
+        // False once Close or a new Init has replaced this cycle's thread.
+        private Boolean Running => Thread == System.Threading.Thread.CurrentThread;
+
         private void Run()
         {
             Initializing = false;
             Stopwatch quiet = Stopwatch.StartNew();
-            while (!Stopping)
+            while (Running)
             {
                 try
                 {
@@ -378,7 +381,7 @@ namespace ATM_Native
         private void CycleMaster()
         {
             Boolean awaited = false, dead = true;
-            for (UInt32 i = 0; i < Count && !Stopping; i++)
+            for (UInt32 i = 0; i < Count && Running; i++)
             {
                 Session s = At(i);
                 if (!s.Enabled)
@@ -398,7 +401,10 @@ namespace ATM_Native
                 dead &= answerless || s.Error;
                 Owner.Call_BMSP_ProcessPacket();
             }
-            SetState(awaited && dead ? BMSP.EState.Dead : BMSP.EState.Identified);
+            if (Running)
+            {
+                SetState(awaited && dead ? BMSP.EState.Dead : BMSP.EState.Identified);
+            }
         }
 
         /// <summary>
@@ -413,7 +419,7 @@ namespace ATM_Native
             {
                 MasterID = BusMaster.NodeMaster;
                 SetState(BMSP.EState.Processing);
-                for (UInt32 i = 0; i < Count && !Stopping; i++)
+                for (UInt32 i = 0; i < Count && Running; i++)
                 {
                     Session s = At(i);
                     if (!s.Enabled || s.Src != MasterID || s.Dst != MyID)
