@@ -20,41 +20,16 @@ namespace VZT.Tests.BriviNo
             public void TabOnEnter(params Control[] _Controls) { SetTabOnEnter(_Controls); }
         }
 
-        /// <summary>
-        /// Answers the message box that _Show opens with the button named _Button, from a timer
-        /// that runs in the box's modal loop, and tells what the box showed.
-        /// </summary>
-        static (DialogResult Result, string Caption, string Buttons, Form Owner) Answer(Func<DialogResult> _Show, string _Button)
-        {
-            (DialogResult, string, string, Form) seen = default;
-            using (var timer = new Timer { Interval = 20 })
-            {
-                timer.Tick += delegate
-                {
-                    var box = Application.OpenForms.Cast<Form>().FirstOrDefault(_f => _f.GetType().Name == "MessageBoxForm");
-                    if (box == null)
-                        return;
-                    timer.Stop();
-                    var buttons = box.Controls.OfType<Button>().ToList();
-                    seen = (DialogResult.None, box.Text, string.Join("|", buttons.Select(_b => _b.Text)), box.Owner);
-                    buttons.First(_b => _b.Text == _Button).PerformClick();
-                };
-                timer.Start();
-                seen.Item1 = _Show();
-            }
-            return seen;
-        }
-
         [Fact]
         public void MessageBoxHelpers_PassCaptionButtonsAndOwner()
         {
             using (var form = new ToolForm())
             {
                 form.Show();
-                Assert.Equal((DialogResult.No, "Tool", "Yes|No", (Form)form), Answer(() => form.MessageBoxYesNo("Delete?", null, false), "No"));
-                Assert.Equal((DialogResult.OK, "Failure", "OK", (Form)form), Answer(() => form.MessageBoxErr("Broken", "Failure"), "OK"));
+                Assert.Equal((DialogResult.No, "Tool", "Yes|No", (Form)form), MessageBoxes.Answer(() => form.MessageBoxYesNo("Delete?", null, false), "No"));
+                Assert.Equal((DialogResult.OK, "Failure", "OK", (Form)form), MessageBoxes.Answer(() => form.MessageBoxErr("Broken", "Failure"), "OK"));
                 // TopMost shows the box over a hidden topmost helper form.
-                var topMost = Answer(() => form.MessageBoxTopMost("Go?", null, MessageBoxButtons.OKCancel), "OK");
+                var topMost = MessageBoxes.Answer(() => form.MessageBoxTopMost("Go?", null, MessageBoxButtons.OKCancel), "OK");
                 Assert.Equal((DialogResult.OK, "Tool", "OK|Cancel"), (topMost.Result, topMost.Caption, topMost.Buttons));
                 Assert.True(topMost.Owner.TopMost);
             }
