@@ -242,9 +242,8 @@ namespace CyviMex.SV3G
 
             private int GetData(byte[] _DataBytes, int _DataOffset)
             {
-                // Offset is in bits here, but _DataOffset is added as is, although callers supply
-                // it in bytes.
-                _DataOffset += Offset;
+                // Offset is in bits here, while callers supply _DataOffset in bytes.
+                _DataOffset = _DataOffset * 8 + Offset;
                 if (Rozsah == 1)
                 {
                     if (_DataBytes.GetBit(_DataOffset))
