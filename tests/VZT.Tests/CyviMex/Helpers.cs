@@ -1,9 +1,13 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
+using ATM_Lib.BMSP;
+using ATM_Native;
 using BriviNo.MAP;
 using BriviNo.MAP.MAP_Module;
+using Xunit;
 
 namespace VZT.Tests.CyviMex
 {
@@ -52,6 +56,57 @@ namespace VZT.Tests.CyviMex
                 System.Threading.Thread.Sleep(5);
             }
             return _Cond();
+        }
+    }
+
+    /// <summary>
+    /// Our master on the simulated cable "T1" with one session to a unit that answers with what it
+    /// received, so inputs read back what outputs wrote; Form has a handle for SafeInvoke.
+    /// </summary>
+    internal class EchoBus : IDisposable
+    {
+        private class EchoUnit : BusUnit
+        {
+            public EchoUnit() : base(0x42) { }
+
+            protected override byte[] Answer(byte[] _received) => _received;
+        }
+
+        private readonly EchoUnit Unit = new EchoUnit();
+        public readonly Comm_BMSP Comm = new Comm_BMSP(new[] { "ATM for VZT " }, null) { MasterRunTime = 1 };
+        public readonly Session_BMSP Session;
+        public readonly Form Form = new Form();
+
+        public EchoBus()
+        {
+            Environment.SetEnvironmentVariable("ATM_CABLES", "T1");
+            lock (Bus.Units)
+                Bus.Units.Add(Unit);
+            Session = Comm.AddSession(EPacketType.REQ, 30, Unit.Node, 32, true);
+            IntPtr h = Form.Handle;
+        }
+
+        public void Start() => Assert.True(Comm.InitMaster(30, 1, 2, 0, 38400));
+
+        /// <summary>
+        /// Waits for two exchanges, so the unit has answered the data as it is now.
+        /// </summary>
+        public void Exchange()
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                Session.Served = false;
+                Assert.True(SpinWait.SpinUntil(() => Session.Served, 5000));
+            }
+        }
+
+        public void Dispose()
+        {
+            Comm.Dispose();
+            lock (Bus.Units)
+                Bus.Units.Remove(Unit);
+            Form.Dispose();
+            Environment.SetEnvironmentVariable("ATM_CABLES", null);
         }
     }
 }
