@@ -45,8 +45,10 @@ namespace VZT.Tests.CyviMex
             Assert.Equal(new[] { "Power-on", "Started up", "Running" },
                 new[] { 101, 1, 5 }.Select(_s => sv3g.Napovedy.GetHodnota("StatusModul", _s, 0, null)?.LngText(Languages.ELangID.EN)));
             Assert.Equal("V chodu", sv3g.Napovedy.GetHodnota("StatusModul", 5, 0, null).LngText(Languages.ELangID.CZ));
-            // AdrMaster is written in hex.
-            Assert.Equal(30, sv3g.FUS.Single().ZoznKZ[1].AdrMaster);
+            // The bus of the VZT link; AdrMaster is written in hex.
+            FUS.KZ kz = sv3g.FUS.Single().ZoznKZ[1];
+            Assert.Equal(VZT_Lib.VZT.CommVZT.NodeID_Master, kz.AdrMaster);
+            Assert.Equal(VZT_Lib.VZT.CommVZT.NodeID_VZT, kz.AddrsFUM.Single().Address.NodeID);
             Assert.Null(sv3g.ConfigZar.Single().ConfigFUM.Single().CfgAStId);
             Assert.Equal("5 (Running)", sv3g.DefStDGN[1].Format("Status", new byte[] { 5, 0 }, -1, null));
         }
