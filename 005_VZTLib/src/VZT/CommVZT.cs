@@ -16,8 +16,9 @@ namespace VZT_Lib.VZT
     /// Sent to the unit:
     ///   word 0     command: 2 start-up, 4 run, 11 clear errors (ProcessStartUp); the form writes
     ///              1 (VZT4) or 0 (VZT3) on close; other commands leave the status as it is
-    ///   byte 4     valid bits 32..36; data bits 40..44 (byte 5): 40 BO_Speed, 41 BO_flgIRCLoad,
-    ///              42 BO_flgDirection, 43 BO_Loop1, 44 BO_Loop2
+    ///   byte 4     valid bits 32..39; data bits 40..47 (byte 5): 40 BO_Speed, 41 BO_flgIRCLoad,
+    ///              42 BO_flgDirection, 43 BO_Loop1, 44 BO_Loop2, 45 BO_LS, 46 BO_EVM,
+    ///              47 BO_DampingSHP
     ///   byte 6     valid bits 48..51; data bytes 7 U08O_Speed [km/h], 8 U08O_IRC [pulses per
     ///              round], 9 U08O_Loop1, 10 U08O_Loop2 [raw loop value]
     ///   byte 11    valid bit 88; data word 12 U16O_Diameter [mm]
@@ -46,7 +47,7 @@ namespace VZT_Lib.VZT
         /// </summary>
         public class ValuesBMSP : ContainerValueBMSP
         {
-            public readonly BMSP_ValueO_Bool BO_Speed, BO_flgIRCLoad, BO_flgDirection, BO_Loop1, BO_Loop2;
+            public readonly BMSP_ValueO_Bool BO_Speed, BO_flgIRCLoad, BO_flgDirection, BO_Loop1, BO_Loop2, BO_LS, BO_EVM, BO_DampingSHP;
             public readonly BMSP_ValueI_Bool BI_indIRC_VoltAB, BI_indIRC_VoltCD;
             public readonly BMSP_ValueO_Byte U08O_Speed, U08O_IRC, U08O_Loop1, U08O_Loop2;
             public readonly BMSP_ValueO_Word U16O_Diameter;
@@ -58,6 +59,9 @@ namespace VZT_Lib.VZT
                 BO_flgDirection = new BMSP_ValueO_Bool(34, _Session, false, this);
                 BO_Loop1 = new BMSP_ValueO_Bool(35, _Session, false, this);
                 BO_Loop2 = new BMSP_ValueO_Bool(36, _Session, false, this);
+                BO_LS = new BMSP_ValueO_Bool(37, _Session, false, this);
+                BO_EVM = new BMSP_ValueO_Bool(38, _Session, false, this);
+                BO_DampingSHP = new BMSP_ValueO_Bool(39, _Session, false, this);
                 U08O_Speed = new BMSP_ValueO_Byte(48, _Session, 0, this);
                 // Safe IRC and diameter are the speed panel's defaults, inside its boxes' ranges.
                 U08O_IRC = new BMSP_ValueO_Byte(49, _Session, 100, this);

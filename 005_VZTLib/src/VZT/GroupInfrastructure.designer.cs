@@ -33,7 +33,7 @@ namespace VZT_Lib.VZT
             this.flowInfrastructure = new System.Windows.Forms.FlowLayoutPanel();
             this.rbtnLS = new BriviNo.Controls.RadioButtonEx();
             this.rbtnEVM = new BriviNo.Controls.RadioButtonEx();
-            this.chkDampingSHP = new System.Windows.Forms.CheckBox();
+            this.chkDampingSHP = new VZT_Lib.Controls.BMSP_CheckBoxBinOut();
             this.groupInfrastructure.SuspendLayout();
             this.flowInfrastructure.SuspendLayout();
             this.SuspendLayout();
@@ -90,6 +90,6 @@ namespace VZT_Lib.VZT
         private System.Windows.Forms.FlowLayoutPanel flowInfrastructure;
         private BriviNo.Controls.RadioButtonEx rbtnLS;
         private BriviNo.Controls.RadioButtonEx rbtnEVM;
-        private System.Windows.Forms.CheckBox chkDampingSHP;
+        private VZT_Lib.Controls.BMSP_CheckBoxBinOut chkDampingSHP;
     }
 }
