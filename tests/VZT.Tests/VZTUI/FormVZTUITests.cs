@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ATM_Native;
 using BriviNo.MAP.MAP_Module;
 using CyviMex.Controls;
+using CyviMex.Scripting;
 using VZTUI;
 using Xunit;
 
@@ -25,6 +26,9 @@ namespace VZT.Tests.VZTUI
         {
             Host = _Host;
         }
+
+        // The module looks for SV3G.xml and its scripts beside CyviMex.dll.
+        private static readonly string CyviMexFolder = Path.GetDirectoryName(typeof(Collection).Assembly.Location);
 
         private string Text(string _Item) => Host.On(() => Host.Item(_Item).Text);
 
@@ -56,7 +60,7 @@ namespace VZT.Tests.VZTUI
         public void Start_WithoutSV3G_ReportsTheErrorAndOpensNoWindow()
         {
             Host.Close();
-            string path = Path.Combine(Path.GetDirectoryName(typeof(CyviMex.SV3G.SV3G).Assembly.Location), "SV3G.xml");
+            string path = Path.Combine(CyviMexFolder, "SV3G.xml");
             File.Move(path, path + ".away");
             try
             {
@@ -136,10 +140,12 @@ namespace VZT.Tests.VZTUI
             Host.WaitFor(() => Host.On(() => Host.Find<BMSP_LabelBinIn>("txtBI_IRC_AB").BackColor == Color.Lime && Host.Find<BMSP_LabelBinIn>("txtBI_IRC_CD").BackColor == Color.Lime));
             Assert.Equal(10, Host.Var("AO_Rychlost"));
 
-            // The chosen infrastructure shows in the toolbar.
+            // The chosen infrastructure reaches the unit and shows in the toolbar.
             Host.Do(() => Host.Find<RadioButton>("rbtnLS").PerformClick());
+            Host.WaitFor(() => Bus.VZT.LS && !Bus.VZT.EVM);
             Assert.Equal((true, false, true), Host.On(() => (Host.Item("labelTS_LS").Available, Host.Item("labelTS_EVM").Available, Host.Item("separator_LS_EVM").Available)));
             Host.Do(() => Host.Find<RadioButton>("rbtnEVM").PerformClick());
+            Host.WaitFor(() => !Bus.VZT.LS && Bus.VZT.EVM);
             Assert.Equal((false, true, "EVM"), Host.On(() => (Host.Item("labelTS_LS").Available, Host.Item("labelTS_EVM").Available, Host.Item("labelTS_EVM").Text)));
 
             // Loop 1 on at 12 mA: raw 120 in the 4-20 mA range; loop 2 stays as it was.
@@ -198,7 +204,7 @@ namespace VZT.Tests.VZTUI
         [Fact]
         public void Scripts_AnErrorIsShown_AndCancelEndsTheScript()
         {
-            string path = Path.Combine(Path.GetDirectoryName(typeof(CyviMex.Scripting.Collection).Assembly.Location), "scripts", "VZTUI", "Error.VZTUIscript");
+            string path = Path.Combine(CyviMexFolder, "scripts", "VZTUI", "Error.VZTUIscript");
             File.WriteAllText(path, "k \"Too fast\" 100\n= AO_Rychlost 999\n");
             try
             {

@@ -42,13 +42,6 @@ namespace VZT.Tests.VZTUI
             }
         }
 
-        public InterfaceMAP Interface => new InterfaceMAP
-        {
-            GetName = _PC_ID => "Tester",
-            LogStr = _Str => { lock (LogText) LogText.Append(_Str); },
-            RunAcrobat = _Doc => { lock (Documents) Documents.Add(_Doc); },
-        };
-
         /// <summary>
         /// A run for a unit of the type _Type, until the unit runs; a fresh one when _Fresh or
         /// when the open run is for another type.
@@ -90,7 +83,13 @@ namespace VZT.Tests.VZTUI
             Environment.SetEnvironmentVariable("ATM_CABLES", "AT000001,AT000002");
             Environment.SetEnvironmentVariable("ATM_VZT_TYPE", _Type);
             Bus.VZT.PowerOn();
-            Assert.Equal(0u, MAP_Dll.InitModule(Interface, 5, 1));
+            InterfaceMAP host = new InterfaceMAP
+            {
+                GetName = _PC_ID => "Tester",
+                LogStr = _Str => { lock (LogText) LogText.Append(_Str); },
+                RunAcrobat = _Doc => { lock (Documents) Documents.Add(_Doc); },
+            };
+            Assert.Equal(0u, MAP_Dll.InitModule(host, 5, 1));
             Assert.Equal(1u, MAP_Dll.SetLanguage(1));
             RunType = _Type;
             RunThread = new Thread(MAP_Dll.RunModule);
