@@ -27,6 +27,14 @@ namespace VZT.Tests.VZTUI
         private Thread RunThread;
         private string RunType;
 
+        public Host()
+        {
+            // Mono's WindowsFormsSynchronizationContext posts to the thread that made the process's
+            // first control. That is the test thread, as when another test class made one first,
+            // rather than a module's thread, which ends with its run.
+            _ = WindowsFormsSynchronizationContext.AutoInstall;
+        }
+
         public Form_VZTUI Form => (Form_VZTUI)MAP_Dll.MainForm;
 
         /// <summary>
@@ -53,10 +61,8 @@ namespace VZT.Tests.VZTUI
             Close();
             Start(_Type);
             WaitFor(() => Form?.IsHandleCreated == true && On(() => Item("labelTS_StateVZT").Text) == (_Type == "4" ? "5: Running" : "VZT3| OK"));
-            // Mono's WindowsFormsSynchronizationContext posts to the thread that made the process's
-            // first control, which in a test process is not the module's thread. The module's
-            // thread gets one that posts to its own window, as on Windows, for the scripts'
-            // BackgroundWorker to end on.
+            // So the module's thread gets a context that posts to its own window, as on Windows,
+            // for the scripts' BackgroundWorker to end on.
             WindowsFormsSynchronizationContext.AutoInstall = false;
             Do(() => SynchronizationContext.SetSynchronizationContext(new WindowContext(Form)));
         }
