@@ -31,8 +31,8 @@ namespace VZT.Tests.VZT
                 Assert.Equal(new ushort[] { 101, 1, 5, 7, 101, 1, 5 }, link.StatusesSeen());
 
                 Bus.VZT.Answering = false;
-                Link.WaitFor(() => !link.CommVZT.Active);
-                Assert.False(link.LastOK);
+                // Active turns false inside ProcessBMSP, before its result reaches LastOK.
+                Link.WaitFor(() => !link.CommVZT.Active && !link.LastOK);
                 Assert.Equal(1, link.TypeChanged);
                 Assert.Equal(2, link.ActiveChanged);
             }
