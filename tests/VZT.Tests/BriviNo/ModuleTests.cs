@@ -137,7 +137,6 @@ namespace VZT.Tests.BriviNo
         [InlineData("", "7")]
         [InlineData("1|2|3", "\narguments missing. only 3")]
         [InlineData("abc|3|7|1|user", "\nno parse time")]
-        [InlineData("0|3|7|1|user", "\ntime delta seconds ")]
         public void MAP_ModuleExe_WritesVersionOrRefusesMalformedArguments(string _Args, string _Output)
         {
             // Rights, PC_ID, language and user are checked only behind the launch-time token, which

@@ -70,10 +70,7 @@ namespace BriviNo.MAP.MAP_Module
 				InterfaceMAP.LogNewLineStr("no parse time");
 				return false;
 			}
-			// A time outside DateTime's range counts as out of range, not as a crash.
-			DateTime TimeUTC = DateTime.MinValue;
-			try { TimeUTC = _DateTime.FromUnixTime(TimeUnixLong ^ TimeMask); }
-			catch (ArgumentOutOfRangeException) { }
+			DateTime TimeUTC = _DateTime.FromUnixTime(TimeUnixLong ^ TimeMask);
 			double DeltaSeconds = (DateTime.UtcNow - TimeUTC).TotalSeconds;
 			if (!(0 < DeltaSeconds && DeltaSeconds < 60))
 			{
