@@ -251,6 +251,7 @@ namespace VZTUI {
                 if (this.CommVZT.IsVZT4) {
                     this.RampOutput1.SetValuesAndRanges(this.ValuesBMSP.U08O_Loop1, this.ValuesBMSP.BO_Loop1, this.UnitRanges);
                     this.RampOutput2.SetValuesAndRanges(this.ValuesBMSP.U08O_Loop2, this.ValuesBMSP.BO_Loop2, this.UnitRanges);
+                    groupLoops.Visible = true;
                 } else {
                     // Only VZT4 has the two current loops. For other types the group is hidden
                     // rather than left unbound.

@@ -51,7 +51,7 @@ namespace VZT_Lib.Controls
 
             if (m_value != null)
             {
-                Value = m_value.Value;
+                Value = AdjustForCompensation ? m_value.Value * 3 / 2 : m_value.Value;
                 m_value.Valid = true;
                 m_value.ValueChanged += OnBMSPValueChanged;
             }

@@ -199,6 +199,8 @@ namespace VZT_Lib.VZT
         /// <summary>
         /// This is the inverse of NumUpDownIRC_ValueChanged: display = device * Y / X. Example:
         /// device 50 with X=1 and Y=2 shows 100. X is at least 1, so the division never sees zero.
+        /// A rounded device value can read back just past the display's range (display 150 with
+        /// X=1 and Y=4 sends 38, which reads back 152), so the display is held within its range.
         /// </summary>
         private void U08O_IRC_ValueChanged(object sender, EventArgs e)
         {
@@ -206,7 +208,7 @@ namespace VZT_Lib.VZT
             {
                 decimal val = this.ValuesBMSP.U08O_IRC.Value;
                 val = val * this.numericUpDownGearRatioY.Value / this.numericUpDownGearRatioX.Value;
-                this.numupdownIRC.Value = val;
+                this.numupdownIRC.Value = Math.Min(Math.Max(val, this.numupdownIRC.Minimum), this.numupdownIRC.Maximum);
             },1000);
         }
         /// <summary>

@@ -66,9 +66,10 @@ namespace VZT_Lib.VZT
             finally
             {
                 // Cleared even if Update throws, so later requests are not swallowed by a stale
-                // Running flag.
+                // Running flag. A request that came after the last pass, while Running was still
+                // set, gets its pass now.
                 Running = false;
-                Retry = false;
+                if (Retry) { Retry = false; RunForced(); }
             }
         }
 

@@ -72,6 +72,11 @@ namespace VZT.Tests.VZT
             // The other way round: the stored value is shown times three halves.
             value.Value = 4.0m;
             Assert.Equal(_Compensation ? 6.0m : 4.0m, box.Value);
+
+            // Binding again shows the stored value the same way and leaves it as it was.
+            box.AttachValue();
+            Assert.Equal(4.0m, value.Value);
+            Assert.Equal(_Compensation ? 6.0m : 4.0m, box.Value);
         }
 
         [Fact]

@@ -106,7 +106,8 @@ namespace VZT.Tests.VZT
         [InlineData(1, 2, 50, 100, 2)]    // display 100 sends 100 * 1 / 2
         [InlineData(3, 1, 150, 50, 1)]    // 300 is clamped to 150, the display becomes 50
         [InlineData(1, 999, 100, 100, 1)] // no display fits: the ratio falls back to 1/1
-        public void IrcBox_WritesThroughTheGearRatio_AndClamps(int _X, int _Y, byte _Irc, int _Display, int _YAfter)
+        [InlineData(1, 4, 38, 150, 4, 150)] // 150 sends 37.5 rounded to 38, which reads back 152
+        public void IrcBox_WritesThroughTheGearRatio_AndClamps(int _X, int _Y, byte _Irc, int _Display, int _YAfter, int _Set = 0)
         {
             using (Link link = new Link(4))
             {
@@ -116,6 +117,8 @@ namespace VZT.Tests.VZT
                 Assert.Equal(100, irc.Value);
                 Find<NumericUpDown>(panel, "numericUpDownGearRatioX").Value = _X;
                 y.Value = _Y;
+                if (_Set > 0)
+                    irc.Value = _Set;
                 Assert.Equal(_Irc, values.U08O_IRC.Value);
                 Assert.Equal(_Display, irc.Value);
                 Assert.Equal(_YAfter, y.Value);

@@ -16,6 +16,9 @@ namespace msclr.interop
         private unsafe void _Dispose()
         {
             C_Helper.FreeMemory(_ptr);
+            // Clearing the pointer makes repeated Dispose calls, or a later finalizer run, free
+            // nothing.
+            _ptr = null;
             // Keeps this node reachable until the native free returns, so the finalizer cannot run
             // on it during the call.
             GC.KeepAlive(this);
