@@ -12,7 +12,8 @@ namespace BriviNo.Extensions
         protected override void OnPaint ( PaintEventArgs e )
         {
             var rc = new Rectangle ( 0, 0, Width - 1, Height - 1 );
-            e.Graphics.FillRectangle ( new SolidBrush ( BackColor ), rc );
+            using ( var brush = new SolidBrush ( BackColor ) )
+                e.Graphics.FillRectangle ( brush, rc );
             if ( BorderSides != ToolStripStatusLabelBorderSides.None )
             {
                 // Relies on ToolStripStatusLabelBorderSides and Border3DSide having the same flag

@@ -74,9 +74,9 @@ namespace BriviNo.Extensions
         {
             if( _Len < 0 || _Len > sizeof(UInt64) * 8 )
                 throw new ArgumentOutOfRangeException("_Len");
-            // Stops once the remaining value is zero. The higher bits in the range are left as
-            // they were, not cleared.
-            while( 0 < _Len && 0 != _Value ) // Do not store too many bits, to not exceed the buffer.
+            // Writes all _Len bits, so the higher bits in the range are cleared when the value is
+            // smaller.
+            while( 0 < _Len ) // Do not store too many bits, to not exceed the buffer.
             {
                 _this.SetBit( _idxSrc, ( _Value & 1 ) != 0 );
                 _Value >>= 1;

@@ -104,7 +104,7 @@ namespace VZT.Tests.BriviNo
             Assert.Equal((true, false, 5UL), (bits.GetBit(9), bits.GetBit(16), bits.GetBits(0, 3)));
             Assert.Throws<IndexOutOfRangeException>(() => bits.SetBit(16, true));
             bits.SetBits(0x3, 3, 8);
-            Assert.Equal(0x1D, bits[0]);
+            Assert.Equal(new byte[] { 0x1D, 0x00 }, bits); // the field's old bit 9 is cleared
 
             var word = new byte[] { 0x00, 0x80 };
             Assert.Equal((-32768, 32768u, 0, (byte)0), (word.GetInt16(0), word.GetUInt16(0), word.GetInt16(1), word.GetByte(2)));

@@ -80,7 +80,7 @@ namespace BriviNo.DataAccess.Excel
             {
                 // Brackets are stripped so the name cannot end the bracketed sheet reference
                 // early.
-                using (var adapter = new OleDbDataAdapter("Select * from [" + SanitizeSheetName(sheetName) + "$]" + firstRowIdx, connection))
+                using (var adapter = new OleDbDataAdapter("Select * from [" + SanitizeSheetName(sheetName) + "$]", connection))
                 {
                     adapter.Fill(result);
                     //drop not needed rows
@@ -92,7 +92,7 @@ namespace BriviNo.DataAccess.Excel
                     // non-string value keeps it. CopyToDataTable throws when no rows remain, so an
                     // all-blank sheet fails.
                     result = ((IEnumerable)result.Rows).Cast<DataRow>()
-                        .Where(row => !row.ItemArray.All(field => field is System.DBNull || string.IsNullOrWhiteSpace(field as string)))
+                        .Where(row => !row.ItemArray.All(field => field is System.DBNull || field is string text && string.IsNullOrWhiteSpace(text)))
                         .CopyToDataTable();
                 };
             }

@@ -56,7 +56,6 @@ namespace BriviNo.MAP.MAP_Module
 						catch (Exception E)
 						{
 							ModuleContext.LogException("Logger cleanup", E);
-							throw;
 						}
 					}));
 		}

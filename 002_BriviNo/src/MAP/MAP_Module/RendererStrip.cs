@@ -8,7 +8,8 @@ namespace BriviNo.MAP.MAP_Module
 	{
 		protected override void OnRenderToolStripStatusLabelBackground(ToolStripItemRenderEventArgs e)
 		{
-			e.Graphics.FillRectangle(new SolidBrush(e.Item.BackColor), e.Item.ContentRectangle);
+			using (SolidBrush Brush = new SolidBrush(e.Item.BackColor))
+				e.Graphics.FillRectangle(Brush, e.Item.ContentRectangle);
 			if (e.Item.GetType() == typeof(ToolStripStatusLabel))
 			{
 				ToolStripStatusLabel Label = (ToolStripStatusLabel)e.Item;
@@ -31,7 +32,8 @@ namespace BriviNo.MAP.MAP_Module
 			}
 
 			Rectangle Rect = new Rectangle(0, 0, e.Item.Size.Width - 1, e.Item.Size.Height - 1);
-			e.Graphics.FillRectangle(new SolidBrush(e.Item.BackColor.ChangeBrightness(-0.09f)), Rect);
+			using (SolidBrush Brush = new SolidBrush(e.Item.BackColor.ChangeBrightness(-0.09f)))
+				e.Graphics.FillRectangle(Brush, Rect);
 			e.Graphics.DrawRectangle(Pens.Olive, Rect);
 
 			if (e.Item.BackgroundImage != null)
