@@ -418,6 +418,10 @@ namespace CyviMex.Scripting
                             throw new ExceptionLoadFailed(this.LineNr, "goto out of step");
                         }
                     }
+                    else
+                    {
+                        throw new ExceptionLoadFailed(this.LineNr, "undefined label " + Label);
+                    }
                 }
 
                 public override void Run(ref int _IP, Action UpdateTime = null)
@@ -943,19 +947,18 @@ namespace CyviMex.Scripting
                                     // and forward are both requested, back is applied first.
                                     if (bStepFwd)
                                     {
-                                        ++StepIdx;
-                                        if (StepIdx >= Steps.Count)
+                                        if (StepIdx + 1 >= Steps.Count)
                                         {
                                             break;
                                         }
-                                        IP = Steps[StepIdx].StartIP;
+                                        IP = Steps[++StepIdx].StartIP;
                                     }
                                     bSetDefaultsPause = false;
                                     bStepBack = false;
                                     bStepFwd = false;
                                     // While paused, the loop polls every 200 ms and does not
-                                    // execute instructions.
-                                    Thread.Sleep(200);
+                                    // execute instructions. The lock is free while it waits.
+                                    Monitor.Wait(Lock, 200);
                                     continue;
                                 }
                             }
@@ -969,8 +972,8 @@ namespace CyviMex.Scripting
                             if (instr is InstructionStep)
                             {
                                 // The end of step 0 is never reported here, and neither is the
-                                // marker where run-step began (counter still 2). The final step's
-                                // end is reported after the loop.
+                                // marker where run-step began or paused (counter still 2). The
+                                // final step's end is reported after the loop.
                                 if (StepIdx > 0 && bRunStepWasFalse < 2)
                                 {
                                     ParentCollection.ScriptStepEnd?.Invoke(this, StepIdx);
@@ -987,7 +990,8 @@ namespace CyviMex.Scripting
                                         Paused = true;
                                         // The pause happens on the marker without advancing IP. On
                                         // resume the marker is met again, which raises its
-                                        // step-start event.
+                                        // step-start event; its step end was already reported.
+                                        bRunStepWasFalse = 2;
                                         continue;
                                     }
                                 }
@@ -1045,6 +1049,8 @@ namespace CyviMex.Scripting
 
             private void thread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
             {
+                // Requests the run did not act on end with it, so they cannot act on the next run.
+                bRunStep = bStepFwd = bStepBack = bSetDefaultsPause = false;
                 foreach (KeyValuePair<string, ILVariable> v in ParentCollection.VarO)
                     v.Value.ScriptEnd();
                 ParentCollection.ScriptEnd?.Invoke(this, null);

@@ -96,6 +96,7 @@ namespace VZT.Tests.CyviMex
         [InlineData("k \"A\" ten\n", null, "line 1: wrong step syntax. can't parse constant")]
         [InlineData("w 0\n= nope 1\n", "", "line 3: cannot parse LValue nope")]
         [InlineData("w 0\n", "00", "line 1: invalid hash")]
+        [InlineData("k \"A\" 0\ng nowhere\n", null, "line 2: undefined label nowhere")]
         public void FaultyLineIsReportedWithItsNumber(string _Text, string _Hash, string _Message)
         {
             Init();
@@ -143,6 +144,32 @@ namespace VZT.Tests.CyviMex
             Assert.True(TestModuleContext.PumpUntil(() => Ended));
             Assert.Equal(5, Fnc);
             Assert.DoesNotContain("end 3", Events);
+        }
+
+        [Fact]
+        public void RequestsLeftByOneRunDoNotActOnTheNext()
+        {
+            Write("s", "k \"A\" 0\nw 400\nk \"B\" 0\n:l\n= fnc 1\nw 20\ng l\n");
+            Init();
+            Collection.Script s = Scripts.Single();
+
+            // Run-step stopped before its next marker: a later Start runs past that marker.
+            s.RunStep();
+            Assert.True(TestModuleContext.PumpUntil(() => Events.Any(_e => _e.StartsWith("start 1"))));
+            s.Stop();
+            Ended = false;
+            s.Start();
+            Assert.True(TestModuleContext.PumpUntil(() => Fnc == 1));
+            // Forward past the last step ends the run; the next run's pause only pauses.
+            s.StepFwd();
+            s.Pause(false);
+            Assert.True(TestModuleContext.PumpUntil(() => Ended));
+            Ended = false;
+            s.Start();
+            WaitFor("progress 2/2: B", 2);
+            s.Pause(false);
+            Assert.False(TestModuleContext.PumpUntil(() => Ended, 600));
+            s.Stop();
         }
 
         [Fact]
