@@ -61,6 +61,8 @@ namespace CyviMex.Controls
     protected override void OnDropDown(EventArgs e)
     {
       base.OnDropDown(e);
+      if (this.Comm_BMSP == null)
+        return;
       // The list is rebuilt on each opening with free devices only; the previous selection is set
       // again afterwards.
       object selectedItem = this.SelectedItem;
@@ -83,6 +85,7 @@ namespace CyviMex.Controls
 
     protected override void OnVisibleChanged(EventArgs e)
     {
+      base.OnVisibleChanged(e);
       // Auto-connect is tried only on the first visibility change. The flag below is set even when
       // skipped, so a connection assigned later does not trigger it.
       if (this.Visible && !this.AutoConnectProcessed && this.AutoConnect && this.Comm_BMSP != null)

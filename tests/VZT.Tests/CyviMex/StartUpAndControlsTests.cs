@@ -123,5 +123,25 @@ namespace VZT.Tests.CyviMex
                 Assert.Equal("K2", combo.Text);
             }
         }
+
+        [Fact]
+        public void ComboBoxATMWithoutConnectionOpensAndRaisesVisibleChanged()
+        {
+            Environment.SetEnvironmentVariable("ATM_CABLES", "K1");
+            using (var form = new Form())
+            {
+                var combo = new ComboBoxATM();
+                int changed = 0;
+                combo.VisibleChanged += (_s, _e) => changed++;
+                form.Controls.Add(combo);
+                form.Show();
+
+                combo.DroppedDown = true;
+                Assert.Empty(combo.Items);
+                changed = 0;
+                combo.Visible = false;
+                Assert.Equal(1, changed);
+            }
+        }
     }
 }
