@@ -61,7 +61,7 @@ namespace CyviMex.TasksBMSP
         public void Start(Session_BMSP _Session_BMSP)
         {
             // A restart first ends the running attempt as Cancelled, which also fires Done.
-            if (State != ShutDownMasterState.NotStarted)
+            if (State != ShutDownMasterState.NotStarted && State != ShutDownMasterState.Done)
             {
                 Cancel();
             }
@@ -91,13 +91,15 @@ namespace CyviMex.TasksBMSP
             X99B.Value = 0;
             X99B.pEnF = false;
 
-            CommBMSP.ProcessPacketTimeout = 100;
-            CommBMSP.ProcessPacket += CommBMSP_ProcessPacket;
-            CommBMSP.ProcessState += CommBMSP_ProcessState;
-
+            // Timed and reset before subscribing, so a callback that comes at once neither sees
+            // the previous attempt's time nor has its Done cleared.
             Stopwatch.Restart();
 
             EventDone.Reset();
+
+            CommBMSP.ProcessPacketTimeout = 100;
+            CommBMSP.ProcessPacket += CommBMSP_ProcessPacket;
+            CommBMSP.ProcessState += CommBMSP_ProcessState;
         }
 
         public void Cancel()
