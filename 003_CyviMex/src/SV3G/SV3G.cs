@@ -43,7 +43,10 @@ namespace CyviMex.SV3G {
 								DateTime DstTimestampUTC = File.GetLastWriteTimeUtc(DstFilepath);
 								// Copy only when the share's file is strictly newer than the local
 								// one. Equal timestamps leave the local file untouched.
-								if(SrcTimestampUTC <= DstTimestampUTC) return;
+								if(SrcTimestampUTC <= DstTimestampUTC) {
+									UpdateDone = true;
+									return;
+								}
 							}
 
 							File.Copy(SrcFilepath, DstFilepath, true);
@@ -51,10 +54,10 @@ namespace CyviMex.SV3G {
 					} catch { }
 					UpdateDone = true;
 				});
+				// Started inside the lock, so the constructor never joins an unstarted thread nor
+				// clears the field before Start.
+				UpdateThread.Start();
 			}
-			// Start is reached only when this call created the thread, because every other path
-			// returns inside the lock.
-			UpdateThread.Start();
 		}
 
 		public readonly IModuleContext ModuleContext;
