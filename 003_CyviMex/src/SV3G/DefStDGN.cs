@@ -211,11 +211,11 @@ namespace CyviMex.SV3G
         {
             /// <summary>
             /// Offset and Rozsah of a Bit field count bits, not bytes. The presence check rounds
-            /// them to bytes, e.g. offset 13 with 5 bits gives byte 1 and 1 byte. That range does
-            /// not cover bits 16-17 when the field runs into the next byte.
+            /// them to bytes, e.g. offset 13 with 5 bits gives byte 1 and 2 bytes, so bits 16-17
+            /// in the next byte are covered.
             /// </summary>
             public override int ByteOffset => Offset / 8;
-            public override int ByteRozsah => (Rozsah + 7) / 8;
+            public override int ByteRozsah => (Offset % 8 + Rozsah + 7) / 8;
 
             public Udaj_Bit
             (
@@ -743,10 +743,9 @@ namespace CyviMex.SV3G
                     {
                     }
 
-                    // Non-zero bytes that do not form a real date become 2000-01-01 rather than
-                    // MinValue, so IsDataValid still reports them as valid. Only all-zero bytes
-                    // give MinValue.
-                    return new DateTime(2000, 1, 1, 0, 0, 0);
+                    // Non-zero bytes that do not form a real date give MinValue, as all-zero bytes
+                    // do, so IsDataValid reports them as invalid.
+                    return DateTime.MinValue;
                 }
                 else
                     return DateTime.MinValue;

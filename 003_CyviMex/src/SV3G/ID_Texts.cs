@@ -84,7 +84,7 @@ namespace CyviMex.SV3G {
 			foreach (XElement item in _Element.ThrowIfNoElements("Text")) {
 				item.ThrowIfHasElements();
 				string ID = item.ThrowIfNoAttribute("Lng", true).Value;
-				if(!System.Enum.TryParse(ID, true, out MAP.Languages.ELangID id)) {
+				if(!System.Enum.TryParse(ID, true, out MAP.Languages.ELangID id) || !System.Enum.IsDefined(typeof(MAP.Languages.ELangID), id)) {
 					throw item.MakeException("unexpected Lng attribute value (" + ID + ")");
 				}
 				_txt[(int)id] = item.Value;
@@ -93,7 +93,7 @@ namespace CyviMex.SV3G {
 			foreach (XElement item in _Element.Elements("TextL")) {
 				item.ThrowIfHasElements();
 				string ID = item.ThrowIfNoAttribute("Lng", true).Value;
-				if(!System.Enum.TryParse(ID, true, out MAP.Languages.ELangID id)) {
+				if(!System.Enum.TryParse(ID, true, out MAP.Languages.ELangID id) || !System.Enum.IsDefined(typeof(MAP.Languages.ELangID), id)) {
 					throw item.MakeException("unexpected Lng attribute value (" + ID + ")");
 				}
 				// A TextL is accepted only after a non-empty Text for the same language.
