@@ -68,10 +68,9 @@ namespace CyviMex
                                 {
                                     if (inner_check('B', 'A', _485, _SPI) || inner_check('A', 'B', _SPI, _485))
                                     {
-                                        // OtherSN and OtherName are always set here when both
-                                        // channels are requested, so this check never passes and
-                                        // the partner count is never tested.
-                                        if (_485 && _SPI && (OtherSN == null || OtherName == null))
+                                        // When both channels are requested, the unit is listed
+                                        // only if its other channel is listed exactly once.
+                                        if (_485 && _SPI && (OtherSN != null && OtherName != null))
                                         {
                                             if (ATM_el.Count(_x => _x.SN == OtherSN && _x.Name == OtherName) != 1)
                                                 continue;

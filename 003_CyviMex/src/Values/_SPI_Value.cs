@@ -203,7 +203,7 @@ namespace CyviMex.Values
             {
                 // Reads four bytes from offset 0, so a length under 4 given to the constructor
                 // cannot hold a full value.
-                tValue = _ByteArray.GetUInt32(buf, 0, 4);
+                lock (this) { tValue = _ByteArray.GetUInt32(buf, 0, 4); }
 
                 InvokeValueChanged();
             }
@@ -236,7 +236,7 @@ namespace CyviMex.Values
             if (ProcessSPIBuf(_comm))
             {
                 // The raw count is in tenths, so a raw 1234 gives 123.4.
-                tValue = (0.1m) * (_ByteArray.GetUInt32(buf, 0, 4));
+                lock (this) { tValue = (0.1m) * (_ByteArray.GetUInt32(buf, 0, 4)); }
 
                 InvokeValueChanged();
             }
@@ -271,7 +271,7 @@ namespace CyviMex.Values
                 uint b = (uint)(buf[0] << 16 | buf[1] << 8 | buf[2]);
                 uint e = (uint)(buf[3] << 8 | buf[4]);
 
-                tValue = (decimal)b + (0.001m * e);
+                lock (this) { tValue = (decimal)b + (0.001m * e); }
 
                 InvokeValueChanged();
             }
