@@ -15,7 +15,7 @@ namespace VZT.Tests.CyviMex
     {
         private static readonly TestModuleContext Context = new TestModuleContext();
 
-        private static string Shipped => TestModuleContext.RepoFile(Path.Combine("004_VZTUI", "SV3G.xml"));
+        private static string Shipped => TestModuleContext.RepoFile(Path.Combine("VZTUI", "SV3G.xml"));
 
         /// <summary>
         /// Saves the document to a temporary file, with its Hash computed as SV3G.cs computes it
