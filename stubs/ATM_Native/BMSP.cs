@@ -62,7 +62,7 @@ internal static unsafe class Module1
         Marshal.FreeHGlobal((IntPtr)_p);
     }
 
-    internal static BMSP_Wrapper* ha(BMSP_Wrapper* _p, Comm_BMSP _owner)
+    internal static BMSP_Wrapper* ConstructWrapper(BMSP_Wrapper* _p, Comm_BMSP _owner)
     {
         IntPtr h = GCHandle.ToIntPtr(GCHandle.Alloc(new Comm(_owner)));
         _p->Comm = h;
@@ -72,48 +72,48 @@ internal static unsafe class Module1
 
     internal static Session SessionAt(BMSP._SessionArray* _a, UInt32 _idx) => Of(_a).At(_idx);
 
-    internal static void oj(BMSP._SessionArray* _a, UInt32 _inc, UInt32 _dec, UInt32 _max, UInt32 _act) => Of(_a).DefaultErrorHandling = new[] { _inc, _dec, _max, _act };
+    internal static void SetDefaultErrorHandling(BMSP._SessionArray* _a, UInt32 _inc, UInt32 _dec, UInt32 _max, UInt32 _act) => Of(_a).DefaultErrorHandling = new[] { _inc, _dec, _max, _act };
 
-    internal static Boolean qx(BMSP._Comm* _c, Byte _node, UInt32 _port, UInt32 _baud) => Of(_c).Init(false, _node, _port, _baud);
+    internal static Boolean InitSlave(BMSP._Comm* _c, Byte _node, UInt32 _port, UInt32 _baud) => Of(_c).Init(false, _node, _port, _baud);
 
     // The sync period and protocol version only matter on a real line.
-    internal static Boolean qw(BMSP._Comm* _c, Byte _node, UInt32 _syncP, Byte _version, UInt32 _port, UInt32 _baud) => Of(_c).Init(true, _node, _port, _baud);
+    internal static Boolean InitMaster(BMSP._Comm* _c, Byte _node, UInt32 _syncP, Byte _version, UInt32 _port, UInt32 _baud) => Of(_c).Init(true, _node, _port, _baud);
 
-    internal static Boolean qv(BMSP._Comm* _c) => Of(_c).Close();
+    internal static Boolean Close(BMSP._Comm* _c) => Of(_c).Close();
 
     // The stand-in keeps no packet log, so there is none to end.
-    internal static void pk(BMSP._Comm* _c) { }
+    internal static void LogEnd(BMSP._Comm* _c) { }
 
-    internal static void qu(BMSP._SessionArray* _a) => Of(_a).ForEach(_s => _s.Served = false);
+    internal static void ResetAllServed(BMSP._SessionArray* _a) => Of(_a).ForEach(_s => _s.Served = false);
 
-    internal static Boolean nm(BMSP.EPacketType _type) => _type == BMSP.EPacketType.Short;
+    internal static Boolean NeedsPort(BMSP.EPacketType _type) => _type == BMSP.EPacketType.Short;
 
-    internal static UInt32 oi(BMSP._SessionArray* _a, BMSP.EPacketType _type, Byte _src, Byte _dst, Int32 _maxLenIn, Boolean _reply, Byte _port) => Of(_a).Add(_type, _src, _dst, _maxLenIn, _reply, _port);
+    internal static UInt32 AddSessionUDP(BMSP._SessionArray* _a, BMSP.EPacketType _type, Byte _src, Byte _dst, Int32 _maxLenIn, Boolean _reply, Byte _port) => Of(_a).Add(_type, _src, _dst, _maxLenIn, _reply, _port);
 
     // Replies to _dstReply are not simulated: units answer the session's sender.
-    internal static UInt32 oi(BMSP._SessionArray* _a, BMSP.EPacketType _type, Byte _src, Byte _dst, Int32 _maxLenIn, Boolean _reply, Byte _port, Byte _dstReply) => Of(_a).Add(_type, _src, _dst, _maxLenIn, _reply, _port);
+    internal static UInt32 AddSessionUDP(BMSP._SessionArray* _a, BMSP.EPacketType _type, Byte _src, Byte _dst, Int32 _maxLenIn, Boolean _reply, Byte _port, Byte _dstReply) => Of(_a).Add(_type, _src, _dst, _maxLenIn, _reply, _port);
 
-    internal static UInt32 oh(BMSP._SessionArray* _a, BMSP.EPacketType _type, Byte _src, Byte _dst, Int32 _maxLenIn, Boolean _reply) => Of(_a).Add(_type, _src, _dst, _maxLenIn, _reply, 0);
+    internal static UInt32 AddSession(BMSP._SessionArray* _a, BMSP.EPacketType _type, Byte _src, Byte _dst, Int32 _maxLenIn, Boolean _reply) => Of(_a).Add(_type, _src, _dst, _maxLenIn, _reply, 0);
 
-    internal static UInt32 pb(BMSP._Comm* _c) => Of(_c).BaudRate;
-    internal static void pc(BMSP._Comm* _c, UInt32 _v) => Of(_c).BaudRate = _v;
-    internal static UInt32 pd(BMSP._Comm* _c) => Of(_c).MasterRunTime;
-    internal static void pe(BMSP._Comm* _c, UInt32 _v) => Of(_c).MasterRunTime = _v;
-    internal static Boolean ow(BMSP._Comm* _c) => Of(_c).Paused;
-    internal static void ov(BMSP._Comm* _c, Boolean _v) => Of(_c).Paused = _v;
-    internal static Boolean ph(BMSP._Comm* _c) => Of(_c).ProcessConnectEnabled;
-    internal static void pi(BMSP._Comm* _c, Boolean _v) => Of(_c).ProcessConnectEnabled = _v;
-    internal static UInt32 oo(BMSP._Comm* _c) => Of(_c).ProcessPacketTimeout;
-    internal static void om(BMSP._Comm* _c, UInt32 _v) => Of(_c).ProcessPacketTimeout = _v;
-    internal static Boolean pf(BMSP._Comm* _c) => Of(_c).ProcessStateEnabled;
-    internal static void pg(BMSP._Comm* _c, Boolean _v) => Of(_c).ProcessStateEnabled = _v;
-    internal static UInt32 oe(BMSP._SessionArray* _a) => Of(_a).Count;
-    internal static Boolean ox(BMSP._Comm* _c) => Of(_c).Master;
-    internal static Boolean op(BMSP._Comm* _c) => Of(_c).Initializing;
-    internal static UInt32 oz(BMSP._Comm* _c) => Of(_c).MasterID;
-    internal static UInt32 pa(BMSP._Comm* _c) => Of(_c).MyID;
-    internal static BMSP.EState oy(BMSP._Comm* _c) => Of(_c).State;
-    internal static Boolean qs(BMSP._Comm* _c) => Of(_c).Cable != IntPtr.Zero;
+    internal static UInt32 GetBaudRate(BMSP._Comm* _c) => Of(_c).BaudRate;
+    internal static void SetBaudRate(BMSP._Comm* _c, UInt32 _v) => Of(_c).BaudRate = _v;
+    internal static UInt32 GetMasterRunTime(BMSP._Comm* _c) => Of(_c).MasterRunTime;
+    internal static void SetMasterRunTime(BMSP._Comm* _c, UInt32 _v) => Of(_c).MasterRunTime = _v;
+    internal static Boolean GetPaused(BMSP._Comm* _c) => Of(_c).Paused;
+    internal static void SetPaused(BMSP._Comm* _c, Boolean _v) => Of(_c).Paused = _v;
+    internal static Boolean GetProcessConnectEnabled(BMSP._Comm* _c) => Of(_c).ProcessConnectEnabled;
+    internal static void SetProcessConnectEnabled(BMSP._Comm* _c, Boolean _v) => Of(_c).ProcessConnectEnabled = _v;
+    internal static UInt32 GetProcessPacketTimeout(BMSP._Comm* _c) => Of(_c).ProcessPacketTimeout;
+    internal static void SetProcessPacketTimeout(BMSP._Comm* _c, UInt32 _v) => Of(_c).ProcessPacketTimeout = _v;
+    internal static Boolean GetProcessStateEnabled(BMSP._Comm* _c) => Of(_c).ProcessStateEnabled;
+    internal static void SetProcessStateEnabled(BMSP._Comm* _c, Boolean _v) => Of(_c).ProcessStateEnabled = _v;
+    internal static UInt32 GetCount(BMSP._SessionArray* _a) => Of(_a).Count;
+    internal static Boolean GetMaster(BMSP._Comm* _c) => Of(_c).Master;
+    internal static Boolean GetInitializing(BMSP._Comm* _c) => Of(_c).Initializing;
+    internal static UInt32 GetMasterID(BMSP._Comm* _c) => Of(_c).MasterID;
+    internal static UInt32 GetMyID(BMSP._Comm* _c) => Of(_c).MyID;
+    internal static BMSP.EState GetState(BMSP._Comm* _c) => Of(_c).State;
+    internal static Boolean IsOpened(BMSP._Comm* _c) => Of(_c).Cable != IntPtr.Zero;
 }
 
 namespace ATM_Native

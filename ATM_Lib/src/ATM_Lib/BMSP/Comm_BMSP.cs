@@ -162,7 +162,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		{
 			if (ptr != null)
 			{
-				m_bmsp = Module1.ha(ptr, this);
+				m_bmsp = Module1.ConstructWrapper(ptr, this);
 			}
 			else
 			{
@@ -219,7 +219,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		// Offset 232 into the 400-byte block is read as the session array. Every session-related
 		// call uses this same offset.
-		Module1.oj((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), _inc, _dec, _max, _act);
+		Module1.SetDefaultErrorHandling((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), _inc, _dec, _max, _act);
 		GC.KeepAlive(this);
 	}
 
@@ -227,7 +227,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	public unsafe bool InitSlave(uint _nodeID, uint _nPort, uint _nBaud)
 	{
 		// Only the low 8 bits of _nodeID are kept, e.g. 258 becomes 2.
-		bool flag = Module1.qx((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _nPort, _nBaud);
+		bool flag = Module1.InitSlave((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _nPort, _nBaud);
 		// Raised with false (slave) whether or not start-up succeeded, before the result is
 		// returned.
 		EventHandlerProcessInit? processInit = _ProcessInit;
@@ -243,7 +243,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	public unsafe bool InitMaster(uint _nodeID, uint _syncP, uint _version, uint _nPort, uint _nBaud)
 	{
 		// _nodeID and _version are truncated to one byte each.
-		bool flag = Module1.qw((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _syncP, (byte)_version, _nPort, _nBaud);
+		bool flag = Module1.InitMaster((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _syncP, (byte)_version, _nPort, _nBaud);
 		EventHandlerProcessInit? processInit = _ProcessInit;
 		if (processInit != null)
 		{
@@ -258,7 +258,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		int result;
 		// With a null m_bmsp nothing is called and false is returned.
-		if (m_bmsp != null && Module1.qv((global::BMSP._Comm*)m_bmsp))
+		if (m_bmsp != null && Module1.Close((global::BMSP._Comm*)m_bmsp))
 		{
 			result = 1;
 		}
@@ -272,7 +272,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 
 	public unsafe void LogEnd()
 	{
-		Module1.pk((global::BMSP._Comm*)m_bmsp);
+		Module1.LogEnd((global::BMSP._Comm*)m_bmsp);
 		GC.KeepAlive(this);
 	}
 
@@ -281,7 +281,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		// With a null m_bmsp nothing is reset and no exception is raised.
 		if (m_bmsp != null)
 		{
-			Module1.qu((global::BMSP._SessionArray*)((byte*)m_bmsp + 232));
+			Module1.ResetAllServed((global::BMSP._SessionArray*)((byte*)m_bmsp + 232));
 		}
 		GC.KeepAlive(this);
 	}
@@ -313,7 +313,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	public unsafe Session_BMSP AddSession(EPacketType _PacketType, byte _Port, byte _NodeIdSrc, byte _NodeIdDst, int _MaxLenIn, [MarshalAs(UnmanagedType.U1)] bool _Reply, object _InData, object _OutData)
 	{
 		uint num;
-		if (Module1.nm((global::BMSP.EPacketType)_PacketType))
+		if (Module1.NeedsPort((global::BMSP.EPacketType)_PacketType))
 		{
 			// Port 0 throws before anything is registered natively, so no session index is used
 			// up.
@@ -321,11 +321,11 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 			{
 				throw new ArgumentException("_Port == 0");
 			}
-			num = Module1.oi((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply, _Port);
+			num = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply, _Port);
 		}
 		else
 		{
-			num = Module1.oh((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply);
+			num = Module1.AddSession((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply);
 		}
 		GC.KeepAlive(this);
 		return AddSession(num, _InData, _OutData);
@@ -333,21 +333,21 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 
 	public unsafe Session_BMSP AddSession(EPacketType type, byte src, byte dst, int maxLenIn, [MarshalAs(UnmanagedType.U1)] bool bReply)
 	{
-		uint num = Module1.oh((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply);
+		uint num = Module1.AddSession((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply);
 		GC.KeepAlive(this);
 		return AddSession(num, null, null);
 	}
 
 	public unsafe Session_BMSP AddSessionUDP(EPacketType type, byte src, byte dst, int maxLenIn, [MarshalAs(UnmanagedType.U1)] bool bReply, byte port)
 	{
-		uint num = Module1.oi((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port);
+		uint num = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port);
 		GC.KeepAlive(this);
 		return AddSession(num, null, null);
 	}
 
 	public unsafe Session_BMSP AddSessionUDP(EPacketType type, byte src, byte dst, int maxLenIn, [MarshalAs(UnmanagedType.U1)] bool bReply, byte port, byte dstReply)
 	{
-		uint num = Module1.oi((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port, dstReply);
+		uint num = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port, dstReply);
 		GC.KeepAlive(this);
 		return AddSession(num, null, null);
 	}
@@ -362,13 +362,13 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		get
 		{
-			uint result = Module1.pb((global::BMSP._Comm*)m_bmsp);
+			uint result = Module1.GetBaudRate((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
 		set
 		{
-			Module1.pc((global::BMSP._Comm*)m_bmsp, value);
+			Module1.SetBaudRate((global::BMSP._Comm*)m_bmsp, value);
 			GC.KeepAlive(this);
 		}
 	}
@@ -377,13 +377,13 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		get
 		{
-			uint result = Module1.pd((global::BMSP._Comm*)m_bmsp);
+			uint result = Module1.GetMasterRunTime((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
 		set
 		{
-			Module1.pe((global::BMSP._Comm*)m_bmsp, value);
+			Module1.SetMasterRunTime((global::BMSP._Comm*)m_bmsp, value);
 			GC.KeepAlive(this);
 		}
 	}
@@ -393,14 +393,14 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			bool result = Module1.ow((global::BMSP._Comm*)m_bmsp);
+			bool result = Module1.GetPaused((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
 		[param: MarshalAs(UnmanagedType.U1)]
 		set
 		{
-			Module1.ov((global::BMSP._Comm*)m_bmsp, value);
+			Module1.SetPaused((global::BMSP._Comm*)m_bmsp, value);
 			GC.KeepAlive(this);
 		}
 	}
@@ -410,14 +410,14 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			bool result = Module1.ph((global::BMSP._Comm*)m_bmsp);
+			bool result = Module1.GetProcessConnectEnabled((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
 		[param: MarshalAs(UnmanagedType.U1)]
 		set
 		{
-			Module1.pi((global::BMSP._Comm*)m_bmsp, value);
+			Module1.SetProcessConnectEnabled((global::BMSP._Comm*)m_bmsp, value);
 			GC.KeepAlive(this);
 		}
 	}
@@ -426,13 +426,13 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		get
 		{
-			uint result = Module1.oo((global::BMSP._Comm*)m_bmsp);
+			uint result = Module1.GetProcessPacketTimeout((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
 		set
 		{
-			Module1.om((global::BMSP._Comm*)m_bmsp, value);
+			Module1.SetProcessPacketTimeout((global::BMSP._Comm*)m_bmsp, value);
 			GC.KeepAlive(this);
 		}
 	}
@@ -442,14 +442,14 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			bool result = Module1.pf((global::BMSP._Comm*)m_bmsp);
+			bool result = Module1.GetProcessStateEnabled((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
 		[param: MarshalAs(UnmanagedType.U1)]
 		set
 		{
-			Module1.pg((global::BMSP._Comm*)m_bmsp, value);
+			Module1.SetProcessStateEnabled((global::BMSP._Comm*)m_bmsp, value);
 			GC.KeepAlive(this);
 		}
 	}
@@ -462,7 +462,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		get
 		{
-			uint result = Module1.oe((global::BMSP._SessionArray*)((byte*)m_bmsp + 232));
+			uint result = Module1.GetCount((global::BMSP._SessionArray*)((byte*)m_bmsp + 232));
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -473,7 +473,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			bool result = Module1.ox((global::BMSP._Comm*)m_bmsp);
+			bool result = Module1.GetMaster((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -484,7 +484,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			bool result = Module1.op((global::BMSP._Comm*)m_bmsp);
+			bool result = Module1.GetInitializing((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -494,7 +494,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		get
 		{
-			byte result = (byte)Module1.oz((global::BMSP._Comm*)m_bmsp);
+			byte result = (byte)Module1.GetMasterID((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -504,7 +504,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		get
 		{
-			byte result = (byte)Module1.pa((global::BMSP._Comm*)m_bmsp);
+			byte result = (byte)Module1.GetMyID((global::BMSP._Comm*)m_bmsp);
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -523,7 +523,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 			}
 			else
 			{
-				result = (EState)Module1.oy(ptr);
+				result = (EState)Module1.GetState(ptr);
 			}
 			GC.KeepAlive(this);
 			return result;
@@ -543,7 +543,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 			}
 			else
 			{
-				result = Module1.qs((global::BMSP._Comm*)m_bmsp);
+				result = Module1.IsOpened((global::BMSP._Comm*)m_bmsp);
 			}
 			GC.KeepAlive(this);
 			return result;
