@@ -187,13 +187,13 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 
 	private void Destroy()
 	{
-		se();
+		ReleaseNative();
 	}
 
 	/// <summary>
 	/// Stops the bus and frees the native object; later calls find m_bmsp null.
 	/// </summary>
-	private unsafe void se()
+	private unsafe void ReleaseNative()
 	{
 		BMSP_Wrapper* ptr = m_bmsp;
 		if (ptr != null)
@@ -648,7 +648,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	[HandleProcessCorruptedStateExceptions]
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		se();
+		ReleaseNative();
 	}
 
 	public void Dispose()
