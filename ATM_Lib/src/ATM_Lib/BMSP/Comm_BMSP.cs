@@ -134,15 +134,15 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		// If the assignment throws, Dispose runs before the exception leaves the constructor,
 		// because the caller never receives a reference it could dispose.
-		bool flag = false;
+		bool done = false;
 		try
 		{
 			DeviceFilterName = _DeviceFilterName;
-			flag = true;
+			done = true;
 		}
 		finally
 		{
-			if (!flag)
+			if (!done)
 			{
 				((IDisposable)this).Dispose();
 			}
@@ -155,31 +155,31 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		Sessions = new List<Session_BMSP>();
 		// The 400-byte block goes back to Module1.delete only if the next step throws. If the
 		// block is null, m_bmsp stays null.
-		BMSP_Wrapper* ptr = (BMSP_Wrapper*)Module1.@new(400u);
-		bool flag = false;
-		BMSP_Wrapper* m_bmsp;
+		BMSP_Wrapper* block = (BMSP_Wrapper*)Module1.@new(400u);
+		bool done = false;
+		BMSP_Wrapper* wrapper;
 		try
 		{
-			if (ptr != null)
+			if (block != null)
 			{
-				m_bmsp = Module1.ConstructWrapper(ptr, this);
+				wrapper = Module1.ConstructWrapper(block, this);
 			}
 			else
 			{
-				m_bmsp = null;
+				wrapper = null;
 			}
-			flag = true;
+			done = true;
 		}
 		finally
 		{
-			if (!flag)
+			if (!done)
 			{
-				Module1.delete(ptr, 400u);
+				Module1.delete(block, 400u);
 			}
 		}
 		// Assigned only after the try block finishes, so the field never holds a block that the
 		// finally handed to Module1.delete.
-		this.m_bmsp = m_bmsp;
+		this.m_bmsp = wrapper;
 		// Keeps this object reachable until the native calls on m_bmsp have returned. Every member
 		// that touches m_bmsp ends the same way.
 		GC.KeepAlive(this);
@@ -195,11 +195,11 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	/// </summary>
 	private unsafe void ReleaseNative()
 	{
-		BMSP_Wrapper* ptr = m_bmsp;
-		if (ptr != null)
+		BMSP_Wrapper* wrapper = m_bmsp;
+		if (wrapper != null)
 		{
 			m_bmsp = null;
-			Module1.delete(ptr, 400u);
+			Module1.delete(wrapper, 400u);
 		}
 		GC.KeepAlive(this);
 	}
@@ -227,30 +227,30 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	public unsafe bool InitSlave(uint _nodeID, uint _nPort, uint _nBaud)
 	{
 		// Only the low 8 bits of _nodeID are kept, e.g. 258 becomes 2.
-		bool flag = Module1.InitSlave((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _nPort, _nBaud);
+		bool ok = Module1.InitSlave((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _nPort, _nBaud);
 		// Raised with false (slave) whether or not start-up succeeded, before the result is
 		// returned.
 		EventHandlerProcessInit? processInit = _ProcessInit;
 		if (processInit != null)
 		{
-			processInit(false, flag);
+			processInit(false, ok);
 		}
 		GC.KeepAlive(this);
-		return flag;
+		return ok;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool InitMaster(uint _nodeID, uint _syncP, uint _version, uint _nPort, uint _nBaud)
 	{
 		// _nodeID and _version are truncated to one byte each.
-		bool flag = Module1.InitMaster((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _syncP, (byte)_version, _nPort, _nBaud);
+		bool ok = Module1.InitMaster((global::BMSP._Comm*)m_bmsp, (byte)_nodeID, _syncP, (byte)_version, _nPort, _nBaud);
 		EventHandlerProcessInit? processInit = _ProcessInit;
 		if (processInit != null)
 		{
-			processInit(true, flag);
+			processInit(true, ok);
 		}
 		GC.KeepAlive(this);
-		return flag;
+		return ok;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -290,9 +290,9 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		// BMSP_PacketPreSent, BMSP_PacketPostReceive and the indexer look sessions up by native
 		// index in this list. Each session must therefore sit at the position equal to its _idx.
-		Session_BMSP session_BMSP = new Session_BMSP(m_bmsp, _idx, _InData, _OutData);
-		Sessions.Add(session_BMSP);
-		return session_BMSP;
+		Session_BMSP session = new Session_BMSP(m_bmsp, _idx, _InData, _OutData);
+		Sessions.Add(session);
+		return session;
 	}
 
 	public Session_BMSP AddSession(SessionDef _SessionDef, [MarshalAs(UnmanagedType.U1)] bool _Reply, object _InData, object _OutData)
@@ -312,7 +312,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 
 	public unsafe Session_BMSP AddSession(EPacketType _PacketType, byte _Port, byte _NodeIdSrc, byte _NodeIdDst, int _MaxLenIn, [MarshalAs(UnmanagedType.U1)] bool _Reply, object _InData, object _OutData)
 	{
-		uint num;
+		uint idx;
 		if (Module1.NeedsPort((global::BMSP.EPacketType)_PacketType))
 		{
 			// Port 0 throws before anything is registered natively, so no session index is used
@@ -321,35 +321,35 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 			{
 				throw new ArgumentException("_Port == 0");
 			}
-			num = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply, _Port);
+			idx = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply, _Port);
 		}
 		else
 		{
-			num = Module1.AddSession((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply);
+			idx = Module1.AddSession((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)_PacketType, _NodeIdSrc, _NodeIdDst, _MaxLenIn, _Reply);
 		}
 		GC.KeepAlive(this);
-		return AddSession(num, _InData, _OutData);
+		return AddSession(idx, _InData, _OutData);
 	}
 
 	public unsafe Session_BMSP AddSession(EPacketType type, byte src, byte dst, int maxLenIn, [MarshalAs(UnmanagedType.U1)] bool bReply)
 	{
-		uint num = Module1.AddSession((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply);
+		uint idx = Module1.AddSession((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply);
 		GC.KeepAlive(this);
-		return AddSession(num, null, null);
+		return AddSession(idx, null, null);
 	}
 
 	public unsafe Session_BMSP AddSessionUDP(EPacketType type, byte src, byte dst, int maxLenIn, [MarshalAs(UnmanagedType.U1)] bool bReply, byte port)
 	{
-		uint num = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port);
+		uint idx = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port);
 		GC.KeepAlive(this);
-		return AddSession(num, null, null);
+		return AddSession(idx, null, null);
 	}
 
 	public unsafe Session_BMSP AddSessionUDP(EPacketType type, byte src, byte dst, int maxLenIn, [MarshalAs(UnmanagedType.U1)] bool bReply, byte port, byte dstReply)
 	{
-		uint num = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port, dstReply);
+		uint idx = Module1.AddSessionUDP((global::BMSP._SessionArray*)((byte*)m_bmsp + 232), (global::BMSP.EPacketType)type, src, dst, maxLenIn, bReply, port, dstReply);
 		GC.KeepAlive(this);
-		return AddSession(num, null, null);
+		return AddSession(idx, null, null);
 	}
 
 	/// <summary>
@@ -514,16 +514,16 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		get
 		{
-			global::BMSP._Comm* ptr = (global::BMSP._Comm*)m_bmsp;
+			global::BMSP._Comm* comm = (global::BMSP._Comm*)m_bmsp;
 			EState result;
 			// A null m_bmsp reads as NoComm instead of calling into native code.
-			if (ptr == null)
+			if (comm == null)
 			{
 				result = EState.NoComm;
 			}
 			else
 			{
-				result = (EState)Module1.GetState(ptr);
+				result = (EState)Module1.GetState(comm);
 			}
 			GC.KeepAlive(this);
 			return result;
@@ -581,19 +581,19 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 	{
 		// Sessions made by the five- and six/seven-argument overloads carry null data objects, so
 		// for them nothing is copied before sending.
-		Session_BMSP val = Sessions[(int)_idx];
-		if (val.ObjectDataOut != null)
+		Session_BMSP session = Sessions[(int)_idx];
+		if (session.ObjectDataOut != null)
 		{
-			val.setDataMarshalled(val.ObjectDataOut);
+			session.setDataMarshalled(session.ObjectDataOut);
 		}
 	}
 
 	protected virtual void BMSP_PacketPostReceive(uint _idx)
 	{
-		Session_BMSP val = Sessions[(int)_idx];
-		if (val.ObjectDataIn != null)
+		Session_BMSP session = Sessions[(int)_idx];
+		if (session.ObjectDataIn != null)
 		{
-			val.getDataMarshalled(val.ObjectDataIn);
+			session.getDataMarshalled(session.ObjectDataIn);
 		}
 	}
 
