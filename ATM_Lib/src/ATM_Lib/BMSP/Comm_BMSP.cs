@@ -267,7 +267,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 			result = 0;
 		}
 		GC.KeepAlive(this);
-		return (byte)result != 0;
+		return result != 0;
 	}
 
 	public unsafe void LogEnd()
@@ -297,17 +297,8 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 
 	public Session_BMSP AddSession(SessionDef _SessionDef, [MarshalAs(UnmanagedType.U1)] bool _Reply, object _InData, object _OutData)
 	{
-		SessionDef sessionDef = _SessionDef;
-		EPacketType type = sessionDef.PacketType;
-		byte port = sessionDef.Port;
-		byte src = sessionDef.AddrSrc;
-		byte dst = sessionDef.AddrDst;
 		// DataLengthMax is passed on as an int maximum input length.
-		int dataLengthMax = (int)sessionDef.DataLengthMax;
-		bool reply = _Reply;
-		object inData = _InData;
-		object outData = _OutData;
-		return AddSession(type, port, src, dst, dataLengthMax, reply, inData, outData);
+		return AddSession(_SessionDef.PacketType, _SessionDef.Port, _SessionDef.AddrSrc, _SessionDef.AddrDst, (int)_SessionDef.DataLengthMax, _Reply, _InData, _OutData);
 	}
 
 	public unsafe Session_BMSP AddSession(EPacketType _PacketType, byte _Port, byte _NodeIdSrc, byte _NodeIdDst, int _MaxLenIn, [MarshalAs(UnmanagedType.U1)] bool _Reply, object _InData, object _OutData)
