@@ -26,14 +26,14 @@ namespace ATM_Lib
         };
 
         /// <summary>
-        /// Device-name prefixes passed to _Filter.IsMatchName.
+        /// Device-name prefixes passed to _Filter.IsOtherName.
         /// </summary>
         public static readonly String[] FilterNameATM = new String[] { "n/a", "ATMP08 O1", "ATMP08 O2" };
         public static readonly String[] FilterNameARN = new String[] { "" };
 
         /// <summary>
         /// The channel letter is compared with the last character of the device description in
-        /// IsMatchChannel.
+        /// IsOtherChannel.
         /// </summary>
         public const char _ATMChannelSPI = 'A';
         public const char _ATMChannel485 = 'B';
@@ -124,7 +124,7 @@ namespace ATM_Lib
             /// </summary>
             public void FilterType(E_FT_DEVICE _type)
             {
-                RemoveAll(new _Filter(_type, 0, null, null).IsMatchType);
+                RemoveAll(new _Filter(_type, 0, null, null).IsOtherType);
             }// FilterType() { }
 
             /// <summary>
@@ -132,7 +132,7 @@ namespace ATM_Lib
             /// </summary>
             public void FilterName(String[] _FilterName)
             {
-                RemoveAll(new _Filter(E_FT_DEVICE.eFTD_UNKNOWN, 0, _FilterName, null).IsMatchName);
+                RemoveAll(new _Filter(E_FT_DEVICE.eFTD_UNKNOWN, 0, _FilterName, null).IsOtherName);
             }// FilterName() { }
 
             public struct _Filter
@@ -155,21 +155,21 @@ namespace ATM_Lib
                 }
 
                 [return: MarshalAs(UnmanagedType.U1)]
-                public Boolean IsMatchType(_Info _atm)
+                public Boolean IsOtherType(_Info _atm)
                 {
                     return _atm.Type != (UInt32)type;
-                }// IsMatchType() { }
+                }// IsOtherType() { }
 
                 [return: MarshalAs(UnmanagedType.U1)]
-                public Boolean IsMatchChannel(_Info _atm)
+                public Boolean IsOtherChannel(_Info _atm)
                 {
                     // The channel is widened from SByte to Char, so only ASCII channel letters
                     // such as 'A' or 'B' compare as intended.
                     return !_atm.Name.EndsWith(new String((Char)chanell, 1));
-                }// IsMatchChannel() { }
+                }// IsOtherChannel() { }
 
                 [return: MarshalAs(UnmanagedType.U1)]
-                public Boolean IsMatchName(_Info _atm)
+                public Boolean IsOtherName(_Info _atm)
                 {
                     // A null FilterName throws here. With an empty array the loop never runs and
                     // the method returns true.
@@ -182,14 +182,14 @@ namespace ATM_Lib
                     }
 
                     return true;
-                }// IsMatchName() { }
+                }// IsOtherName() { }
 
                 [return: MarshalAs(UnmanagedType.U1)]
-                public Boolean IsMatchSN(_Info _atm)
+                public Boolean IsOtherSN(_Info _atm)
                 {
                     // Throws if either the device SN or the filter SN is null.
                     return !_atm.SN.StartsWith(sn);
-                }// IsMatchSN() { }
+                }// IsOtherSN() { }
             }// _Filter { }
         }// _InfoList { }
         #endregion

@@ -36,7 +36,7 @@ namespace VZT.Tests.ATM
             Assert.Equal(new[] { "L1A", "L1B", "L2A", "L2B" }, list.Select(_i => _i.SN));
             Assert.Equal(new[] { "ATM for VZT A", "ATM for VZT B" }, list.Take(2).Select(_i => _i.Name));
 
-            list.RemoveAll(new _InfoList._Filter(E_FT_DEVICE.D_ATM_SPI, (SByte)_ATMChannel485, null, null).IsMatchChannel);
+            list.RemoveAll(new _InfoList._Filter(E_FT_DEVICE.D_ATM_SPI, (SByte)_ATMChannel485, null, null).IsOtherChannel);
             Assert.Equal(new[] { "L1B", "L2B" }, list.Select(_i => _i.SN));
 
             Assert.Empty(Get(FilterNameATM));
