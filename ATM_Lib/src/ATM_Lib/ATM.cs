@@ -58,8 +58,8 @@ namespace ATM_Lib
             {
                 // Every field is copied out, so this object stays usable after the native list is
                 // freed.
-                Type = (UInt32)_r->Type;
-                ID = (UInt32)_r->ID;
+                Type = _r->Type;
+                ID = _r->ID;
                 // SerialNumber and Description must be null-terminated native character arrays, or
                 // the String constructor reads past them.
                 SN = new String(_r->SerialNumber);
@@ -87,8 +87,7 @@ namespace ATM_Lib
                 get
                 {
                     // Bit 1 of Flags is the high-speed flag.
-                    Byte tmp = (Byte)((Flags >> 1) & 0x00000001);
-                    return tmp != 0;
+                    return ((Flags >> 1) & 0x00000001) != 0;
                 }
             }// IsHighSpeed() { }
         };// _Info { }
