@@ -360,8 +360,8 @@ namespace ATM_Lib
                 // The value is printed in decimal and then in hex. The x4 specifier sets a minimum
                 // width only, so a negative value prints all 8 hex digits; -2 prints as "-2,
                 // fffffffe".
-                return (System.String.Format("{0}, {1:x4}", (System.ValueType)Value,
-                                                            (System.ValueType)Value));
+                return (System.String.Format("{0}, {1:x4}", Value,
+                                                            Value));
             }
         }
 
@@ -478,8 +478,8 @@ namespace ATM_Lib
             {
                 // Both values are non-negative, so the hex part is always 4 digits. For example,
                 // 300 prints as "300, 012c".
-                return (System.String.Format("{0}, {1:x4}", (System.ValueType)Value,
-                                                            (System.ValueType)Value));
+                return (System.String.Format("{0}, {1:x4}", Value,
+                                                            Value));
             }
         }
 
@@ -609,8 +609,8 @@ namespace ATM_Lib
             {
                 // A negative value prints 8 hex digits, not 6, because x6 only sets a minimum
                 // width.
-                return (System.String.Format("{0}, {1:x6}", (System.ValueType)Value,
-                                                            (System.ValueType)Value));
+                return (System.String.Format("{0}, {1:x6}", Value,
+                                                            Value));
             }
         }
 
@@ -736,8 +736,8 @@ namespace ATM_Lib
 
             public override string ToString()
             {
-                return (System.String.Format("{0}, {1:x6}", (System.ValueType)Value,
-                                                            (System.ValueType)Value));
+                return (System.String.Format("{0}, {1:x6}", Value,
+                                                            Value));
             }
         }
 
@@ -871,8 +871,8 @@ namespace ATM_Lib
 
             public override string ToString()
             {
-                return (System.String.Format("{0}, {1:x8}", (System.ValueType)Value,
-                                                            (System.ValueType)Value));
+                return (System.String.Format("{0}, {1:x8}", Value,
+                                                            Value));
             }
         }
 
@@ -1006,8 +1006,8 @@ namespace ATM_Lib
             {
                 // The value is printed in decimal and then as 8 hex digits. For example, 255
                 // prints as "255, 000000ff".
-                return (System.String.Format("{0}, {1:x8}", (System.ValueType)Value,
-                                                            (System.ValueType)Value));
+                return (System.String.Format("{0}, {1:x8}", Value,
+                                                            Value));
             }
         }
 
