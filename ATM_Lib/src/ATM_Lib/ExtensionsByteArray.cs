@@ -336,16 +336,16 @@ namespace ATM_Lib
 
             // The mask is taken before _idxDst is reduced to a byte index. Reversing these two
             // steps would take the bit position from the byte index.
-            int num = (int)(1U << (_idxDst % 8));
+            int mask = (int)(1U << (_idxDst % 8));
             _idxDst /= 8;
             if (val)
             {
-                _this[_idxDst] |= (byte)num;
+                _this[_idxDst] |= (byte)mask;
                 return;
             }
             // Clearing uses the complemented mask, so only the addressed bit changes and the other
             // 7 bits of the byte keep their values.
-            _this[_idxDst] &= (byte)~num;
+            _this[_idxDst] &= (byte)~mask;
         }
 
         /// <summary>
