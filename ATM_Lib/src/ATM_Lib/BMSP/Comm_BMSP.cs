@@ -78,12 +78,12 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		}
 	}
 
-	protected void raise_ProcessConnect(int _i, string _s)
+	protected void raise_ProcessConnect(int _nPort, string _sn)
 	{
 		EventHandlerProcessConnect? processConnect = _ProcessConnect;
 		if (processConnect != null)
 		{
-			processConnect(_i, _s);
+			processConnect(_nPort, _sn);
 		}
 	}
 
@@ -99,12 +99,12 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		}
 	}
 
-	protected void raise_ProcessState(EState _s)
+	protected void raise_ProcessState(EState _state)
 	{
 		EventHandlerProcessState? processState = _ProcessState;
 		if (processState != null)
 		{
-			processState(_s);
+			processState(_state);
 		}
 	}
 
