@@ -144,7 +144,7 @@ public partial class Comm_BMSP : IEnumerable<Session_BMSP>, IDisposable
 		{
 			if (!done)
 			{
-				((IDisposable)this).Dispose();
+				Dispose();
 			}
 		}
 	}
