@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
@@ -91,7 +90,7 @@ namespace BriviNo.DataAccess.Excel
                     // A row is dropped only when every field is DBNull or a blank string; any
                     // non-string value keeps it. CopyToDataTable throws when no rows remain, so an
                     // all-blank sheet fails.
-                    result = ((IEnumerable)result.Rows).Cast<DataRow>()
+                    result = result.Rows.Cast<DataRow>()
                         .Where(row => !row.ItemArray.All(field => field is System.DBNull || field is string text && string.IsNullOrWhiteSpace(text)))
                         .CopyToDataTable();
                 };
@@ -111,8 +110,7 @@ namespace BriviNo.DataAccess.Excel
 
         public System.Data.DataTable GetSheet(string sheetName, uint firstRowIdx = 1)
         {
-            var DataContext = GetSheet(_connection, sheetName, firstRowIdx);
-            return DataContext;
+            return GetSheet(_connection, sheetName, firstRowIdx);
         }
 
         public static System.Data.DataTable GetSheet(string sheetName, string path, string password = null, uint firstRowIdx = 1)
