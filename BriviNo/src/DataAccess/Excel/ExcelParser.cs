@@ -115,14 +115,14 @@ namespace BriviNo.DataAccess.Excel
 
         public static System.Data.DataTable GetSheet(string sheetName, string path, string password = null, uint firstRowIdx = 1)
         {
-            DataTable dataContext = new DataTable();
+            DataTable result = new DataTable();
             // The connection lives only for this read and is disposed afterwards.
-            using (var excelparser = new OleDbConnection(GetConnectionString(path)))
+            using (var connection = new OleDbConnection(GetConnectionString(path)))
             {
-                dataContext = GetSheet(excelparser, sheetName, firstRowIdx);
-                excelparser.Close();
+                result = GetSheet(connection, sheetName, firstRowIdx);
+                connection.Close();
             }
-            return dataContext;
+            return result;
         }
 
         public static void UpdateWorkbook(string path)
