@@ -71,11 +71,10 @@ namespace BriviNo.DataAccess.XML
 
         public virtual void Save(string _path)
         {
-            var path = _path;
             var settings = new XmlWriterSettings();
             settings.Encoding = Encoding.UTF8;
             settings.Indent = true;
-            using( var writer = XmlWriter.Create( path, settings ) )
+            using( var writer = XmlWriter.Create( _path, settings ) )
             {
                 Serialiser.ToXML( this ).Save( writer );
             }
