@@ -26,7 +26,6 @@ namespace BriviNo.MAP.MAP_Module
 						ToolStripMenuItem ParentMenuItem = (ToolStripMenuItem)e.Item.OwnerItem;
 						e.TextFormat = TextFormatFlags.VerticalCenter;
 						Size RequiredSize = TextRenderer.MeasureText(e.Graphics, e.Text, e.TextFont);
-						int ParentWidth = ParentMenuItem.DropDown.Width;
 						int ShortcutLeft = e.TextRectangle.Right - RequiredSize.Width;
 						if (!ShortcutOffsets.TryGetValue(ParentMenuItem, out int ParentOffset) ||
 							ShortcutLeft < ParentOffset)
