@@ -155,7 +155,7 @@ namespace BriviNo.Controls
             // allow user inputs with a "-"
             string TXT = _Text.Replace ( '-', ' ' ).Replace ( System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator, "" ).RemoveAllWhitespace ();
 
-            return base.TryParse ( TXT, out _Result ) && ( _Result <= 999999999999UL );
+            return base.TryParse ( TXT, out _Result ) && ( _Result <= _IntegerTypes.MaxHdvNumTSI );
         }
 
         protected override string FormatValue ( ulong _Value )
@@ -185,7 +185,7 @@ namespace BriviNo.Controls
                 return false;
             }
             // The result is limited to 7 digits, matching the national range upper bound.
-            return base.TryParse ( string.Concat ( split ), out _Result ) && ( ( long ) _Result <= 9999999 );
+            return base.TryParse ( string.Concat ( split ), out _Result ) && ( _Result <= _IntegerTypes.MaxHdvNumNational );
         }
 
         protected override string FormatValue ( uint _Value )
