@@ -21,7 +21,7 @@ namespace BriviNo.MAP.MAP_Module
 		public readonly string SeparatorLine = new string('=', 100);
 		private readonly IModuleContext ModuleContext;
 		private readonly Thread Cleanup;
-		private readonly Encoding FileNameEncoding = Encoding.UTF8;
+		private readonly Encoding FileEncoding = Encoding.UTF8;
 		private StreamWriter Log;
 		private bool Failed;
 		private readonly bool AppendExistingFiles;
@@ -66,7 +66,7 @@ namespace BriviNo.MAP.MAP_Module
 				try
 				{
 					Directory.CreateDirectory(DirName);
-					Log = new StreamWriter(FileName, AppendExistingFiles, FileNameEncoding);
+					Log = new StreamWriter(FileName, AppendExistingFiles, FileEncoding);
 				}
 				catch (Exception E)
 				{
