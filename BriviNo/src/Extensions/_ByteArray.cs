@@ -68,9 +68,9 @@ namespace BriviNo.Extensions
         /// </summary>
         /// <param name="_this">  The byte[] to act on.</param>
         /// <param name="_Value">   The value to store.</param>
-        /// <param name="_idxSrc">  The index of the least significant bit.</param>
+        /// <param name="_idxDst">  The index of the least significant bit.</param>
         /// <param name="_Len">     Number of bits. Maximum is sizeof( UInt64 ) * 8.</param>
-        public static void SetBits(this byte[] _this, UInt64 _Value, int _idxSrc, int _Len)
+        public static void SetBits(this byte[] _this, UInt64 _Value, int _idxDst, int _Len)
         {
             if( _Len < 0 || _Len > sizeof(UInt64) * 8 )
                 throw new ArgumentOutOfRangeException("_Len");
@@ -78,9 +78,9 @@ namespace BriviNo.Extensions
             // smaller.
             while( 0 < _Len ) // Do not store too many bits, to not exceed the buffer.
             {
-                _this.SetBit( _idxSrc, ( _Value & 1 ) != 0 );
+                _this.SetBit( _idxDst, ( _Value & 1 ) != 0 );
                 _Value >>= 1;
-                ++_idxSrc;
+                ++_idxDst;
                 --_Len;
             }
         }
