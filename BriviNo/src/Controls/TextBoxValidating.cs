@@ -124,14 +124,14 @@ namespace BriviNo.Controls
     {
         protected override bool TryParse ( string _Text, out ushort _Result )
         {
-            string Text = _Text.RemoveAllWhitespace ();
+            string Input = _Text.RemoveAllWhitespace ();
             // A leading "S" is optional and matched ignoring case, so "s12" is accepted.
-            if ( Text.StartsWith ( "S", true, null ) )
+            if ( Input.StartsWith ( "S", true, null ) )
             {
-                Text = Text.Substring ( 1 );
+                Input = Input.Substring ( 1 );
             }
 
-            return base.TryParse ( Text, out _Result );
+            return base.TryParse ( Input, out _Result );
         }
 
         protected override string FormatValue ( ushort _Value )
