@@ -12,7 +12,7 @@ namespace CyviMex.Controls
     /// A value exists from construction, so Valid, Value and Active can be read before SetValue. It
     /// is not attached, so it does not recolour the label until SetValue or AttachValue.
     /// </summary>
-    private BMSP_ValueI_Bool m_value = new BMSP_ValueI_Bool(new uint?(0U), 0U, (ATM_Lib.BMSP.Session_BMSP) null, false, (ContainerValueBMSP) null);
+    private BMSP_ValueI_Bool m_value = new BMSP_ValueI_Bool(new uint?(0U), 0U, null, false, null);
     private Color __ValueColorActive = BriviNo.MAP.MAP_Module.FormBase.color_Active;
     private Color __ValueColorInactive = Color.Transparent;
     private Color __ValueColorInvalid = Color.Transparent;
@@ -39,7 +39,7 @@ namespace CyviMex.Controls
         if (!(this.__ValueColorActive != value))
           return;
         this.__ValueColorActive = value;
-        this.OnValueChanged((object) this, (EventArgs) null);
+        this.OnValueChanged(this, null);
       }
     }
 
@@ -51,7 +51,7 @@ namespace CyviMex.Controls
         if (!(this.__ValueColorInactive != value))
           return;
         this.__ValueColorInactive = value;
-        this.OnValueChanged((object) this, (EventArgs) null);
+        this.OnValueChanged(this, null);
       }
     }
 
@@ -63,7 +63,7 @@ namespace CyviMex.Controls
         if (!(this.__ValueColorInvalid != value))
           return;
         this.__ValueColorInvalid = value;
-        this.OnValueChanged((object) this, (EventArgs) null);
+        this.OnValueChanged(this, null);
       }
     }
 
@@ -76,7 +76,7 @@ namespace CyviMex.Controls
         if (this.__ValueColorUpdate == value)
           return;
         this.__ValueColorUpdate = value;
-        this.OnValueChanged((object) this, (EventArgs) null);
+        this.OnValueChanged(this, null);
       }
     }
 
@@ -115,14 +115,14 @@ namespace CyviMex.Controls
 
     protected void InvokeBMSP_Changed()
     {
-      this.BMSP_Changed?.Invoke((object) this, (EventArgs) null);
+      this.BMSP_Changed?.Invoke(this, null);
     }
 
     protected virtual void OnValueChanged(object _s, EventArgs _e)
     {
       // Invalid data or ValueColorUpdate off shows the invalid colour; otherwise the value picks
       // active or inactive.
-      this.SafeInvoke<Color>((Func<Color>) (() => this.BackColor = this.m_value.Valid && this.ValueColorUpdate ? (this.m_value.Value ? this.ValueColorActive : this.ValueColorInactive) : this.ValueColorInvalid));
+      this.SafeInvoke<Color>(() => this.BackColor = this.m_value.Valid && this.ValueColorUpdate ? (this.m_value.Value ? this.ValueColorActive : this.ValueColorInactive) : this.ValueColorInvalid);
       this.InvokeBMSP_Changed();
     }
   }

@@ -68,10 +68,10 @@ namespace CyviMex.Controls
       object selectedItem = this.SelectedItem;
       this.Items.Clear();
       _InfoList infoList = this.Comm_BMSP.GetAvailableATM(true, false).FilterFree();
-      if (((System.Collections.Generic.IEnumerable<_Info>) infoList).Any<_Info>())
+      if (infoList.Any<_Info>())
       {
         foreach (_Info info in infoList)
-          this.Items.Add((object) info.SN);
+          this.Items.Add(info.SN);
       }
       this.SelectedItem = selectedItem;
     }
@@ -93,12 +93,12 @@ namespace CyviMex.Controls
         _InfoList availableAtm = this.Comm_BMSP.GetAvailableATM(true, false);
         // Free devices are preferred; if none is free, the first device of any state is taken.
         _InfoList infoList = availableAtm.FilterFree();
-        if (((System.Collections.Generic.IEnumerable<_Info>) infoList).Any<_Info>())
+        if (infoList.Any<_Info>())
           availableAtm = infoList;
         if (availableAtm.Any<_Info>())
         {
-          this.Items.Add((object) availableAtm[0].SN);
-          this.SetCommitedItem((object) availableAtm[0].SN);
+          this.Items.Add(availableAtm[0].SN);
+          this.SetCommitedItem(availableAtm[0].SN);
         }
       }
       this.AutoConnectProcessed = true;
@@ -129,18 +129,18 @@ namespace CyviMex.Controls
         _SN = _SN.Remove(_SN.Length - 1);
       // Skips when an update is already queued or the SN is already committed, so repeated events
       // post once.
-      if (this.processing_Comm_BMSP_ProcessConnect || object.Equals((object) _SN, (object) this.CommitedItem))
+      if (this.processing_Comm_BMSP_ProcessConnect || object.Equals(_SN, this.CommitedItem))
         return;
       this.processing_Comm_BMSP_ProcessConnect = true;
       // List changes are posted to the UI thread; the flag clears only after they have run.
-      this.SafeBeginInvoke((Action) (() =>
+      this.SafeBeginInvoke(() =>
       {
-        if (!string.IsNullOrEmpty(_SN) && !this.Items.Contains((object) _SN))
-          this.Items.Add((object) _SN);
+        if (!string.IsNullOrEmpty(_SN) && !this.Items.Contains(_SN))
+          this.Items.Add(_SN);
         // An empty SN commits null rather than an empty string.
-        this.SetCommitedItem((object) (string.IsNullOrEmpty(_SN) ? (string) null : _SN));
+        this.SetCommitedItem(string.IsNullOrEmpty(_SN) ? null : _SN);
         this.processing_Comm_BMSP_ProcessConnect = false;
-      }));
+      });
     }
   }
 }

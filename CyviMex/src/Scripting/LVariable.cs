@@ -15,15 +15,15 @@ namespace CyviMex.Scripting
 
     public override int GetValue()
     {
-      return (this.Value ?? throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, (object) this.Name))).ValueInt;
+      return (this.Value ?? throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, this.Name))).ValueInt;
     }
 
     public override void SetValue(int _val)
     {
       // Checked before writing so a missing source raises a named error instead of a null
       // reference.
-      if ((object) this.Value == null)
-        throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, (object) this.Name));
+      if (this.Value == null)
+        throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, this.Name));
       this.Value.ValueInt = _val;
     }
   }

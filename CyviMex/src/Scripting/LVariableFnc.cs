@@ -14,7 +14,7 @@ namespace CyviMex.Scripting
       Func<int> _ActionGetValue,
       int? _DefaultValue,
       params Control[] _Ctrl)
-      : base(_Name, _DefaultValue, (Control) null, _Ctrl)
+      : base(_Name, _DefaultValue, null, _Ctrl)
     {
       // Both delegates are required; GetValue and SetValue call them unchecked.
       this.ActionGetValue = _ActionGetValue ?? throw new ArgumentNullException(nameof (_ActionGetValue));

@@ -46,11 +46,11 @@ namespace CyviMex.Scripting
       if (!this.CtrlGUI.Any<Control>())
         return;
       // All controls are switched in one call on the first control's UI thread.
-      this.CtrlGUI[0].SafeInvoke((Action) (() =>
+      this.CtrlGUI[0].SafeInvoke(() =>
       {
         foreach (Control control in this.CtrlGUI)
           control.Enabled = _enable;
-      }), true, true);
+      }, true, true);
     }
 
     public abstract int GetValue();

@@ -7,7 +7,7 @@ namespace CyviMex.Scripting
     private bool Value;
 
     public LVariable_BoolVar(string _Name)
-      : base(_Name, new int?(0), (Control) null)
+      : base(_Name, new int?(0), null)
     {
       this.Value = false;
     }

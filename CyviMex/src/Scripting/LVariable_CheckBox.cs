@@ -14,7 +14,7 @@ namespace CyviMex.Scripting
       CheckBox _MainCtrlGUI,
       int? _DefaultValue,
       params Control[] _CtrlGUI)
-      : base(_Name, _DefaultValue, (Control) _MainCtrlGUI, _CtrlGUI)
+      : base(_Name, _DefaultValue, _MainCtrlGUI, _CtrlGUI)
     {
       this.Ctrl = _MainCtrlGUI ?? throw new ArgumentNullException(nameof (_MainCtrlGUI));
     }
@@ -22,20 +22,20 @@ namespace CyviMex.Scripting
     public override int GetValue()
     {
       int retval = 0;
-      this.Ctrl.SafeInvoke((Action) (() => retval = this.Ctrl.Checked ? 1 : 0), true, true);
+      this.Ctrl.SafeInvoke(() => retval = this.Ctrl.Checked ? 1 : 0, true, true);
       return retval;
     }
 
     public override void SetValue(int _val)
     {
-      this.Ctrl.SafeInvoke((Action) (() => this.Ctrl.Checked = _val != 0), true, true);
+      this.Ctrl.SafeInvoke(() => this.Ctrl.Checked = _val != 0, true, true);
     }
 
     public override void ScriptStart()
     {
       // The state is saved before the default is applied, so the user's choice survives the
       // script.
-      this.Ctrl.SafeInvoke((Action) (() => this.OldChecked = this.Ctrl.Checked), true, true);
+      this.Ctrl.SafeInvoke(() => this.OldChecked = this.Ctrl.Checked, true, true);
       base.ScriptStart();
     }
 
@@ -43,7 +43,7 @@ namespace CyviMex.Scripting
     {
       // After a script, the box shows its pre-script state again, not the script's last value.
       base.ScriptEnd();
-      this.Ctrl.SafeInvoke((Action) (() => this.Ctrl.Checked = this.OldChecked), true, true);
+      this.Ctrl.SafeInvoke(() => this.Ctrl.Checked = this.OldChecked, true, true);
     }
   }
 }

@@ -15,7 +15,7 @@ namespace CyviMex.Scripting
       int? _DefaultValue,
       bool _AutoAdjust = true,
       params Control[] _CtrlGUI)
-      : base(_Name, _DefaultValue, (Control) _MainCtrlGUI, _CtrlGUI)
+      : base(_Name, _DefaultValue, _MainCtrlGUI, _CtrlGUI)
     {
       this.Ctrl = _MainCtrlGUI ?? throw new ArgumentNullException(nameof (_MainCtrlGUI));
       this.AutoAdjust = _AutoAdjust;
@@ -25,13 +25,13 @@ namespace CyviMex.Scripting
     {
       int retval = 0;
       // Reads -1 when nothing is selected.
-      this.Ctrl.SafeInvoke((Action) (() => retval = this.Ctrl.SelectedIndex), true, true);
+      this.Ctrl.SafeInvoke(() => retval = this.Ctrl.SelectedIndex, true, true);
       return retval;
     }
 
     public override void SetValue(int _val)
     {
-      this.Ctrl.SafeInvoke((Action) (() =>
+      this.Ctrl.SafeInvoke(() =>
       {
         // With AutoAdjust, out-of-range values clamp: 7 on a 3-item list selects index 2,
         // negatives select 0.
@@ -43,7 +43,7 @@ namespace CyviMex.Scripting
             _val = 0;
         }
         this.Ctrl.SelectedIndex = _val;
-      }), true, true);
+      }, true, true);
     }
   }
 }

@@ -7,7 +7,7 @@ namespace CyviMex.Scripting
     private int Value;
 
     public LVariable_IntVar(string _Name)
-      : base(_Name, new int?(0), (Control) null)
+      : base(_Name, new int?(0), null)
     {
       this.Value = 0;
     }

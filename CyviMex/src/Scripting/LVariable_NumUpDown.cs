@@ -16,7 +16,7 @@ namespace CyviMex.Scripting
       int? _DefaultValue,
       Decimal _Koef = 1,
       params Control[] _CtrlGUI)
-      : base(_Name, _DefaultValue, (Control) _MainCtrlGUI, _CtrlGUI)
+      : base(_Name, _DefaultValue, _MainCtrlGUI, _CtrlGUI)
     {
       this.Ctrl = _MainCtrlGUI ?? throw new ArgumentNullException(nameof (_MainCtrlGUI));
       this.Koef = _Koef;
@@ -26,14 +26,14 @@ namespace CyviMex.Scripting
     {
       int retval = 0;
       // The control value is divided by Koef and rounded: with Koef 0.1, 2.5 reads as 25.
-      this.Ctrl.SafeInvoke((Action) (() => retval = (int) Math.Round(this.Ctrl.Value / this.Koef)), true, true);
+      this.Ctrl.SafeInvoke(() => retval = (int) Math.Round(this.Ctrl.Value / this.Koef), true, true);
       return retval;
     }
 
     public override void SetValue(int _val)
     {
       // The reverse: 25 with Koef 0.1 writes 2.5.
-      this.Ctrl.SafeInvoke((Action) (() => this.Ctrl.Value = this.Koef * (Decimal) _val), true, true);
+      this.Ctrl.SafeInvoke(() => this.Ctrl.Value = this.Koef * _val, true, true);
     }
   }
 }

@@ -17,7 +17,7 @@ namespace CyviMex.Scripting
     public int GetValue()
     {
       // A null source is accepted by the constructor and only fails here, naming the variable.
-      return (this.Value ?? throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, (object) this.Name))).ValueInt;
+      return (this.Value ?? throw new InvalidOperationException(string.Format(global::CyviMex.Properties.Resources.Scripts_VariableUnavailable, this.Name))).ValueInt;
     }
   }
 }
