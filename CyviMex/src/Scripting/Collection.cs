@@ -724,7 +724,7 @@ namespace CyviMex.Scripting
                     case Instruction.EType.StopScript:
                         return new InstructionStopScript(_line, _lineNr, _script);
                     default:
-                        throw new ExceptionLoadFailed(_lineNr, "invalid instruction type '" + (char)_line[0] + "'");
+                        throw new ExceptionLoadFailed(_lineNr, "invalid instruction type '" + _line[0] + "'");
                 }
             }
 

@@ -44,7 +44,7 @@ namespace CyviMex.Values {
         }
         public override int ValueInt {
             get => (int)(Value * 10);
-            set => Value = 0.1m * (decimal)value;
+            set => Value = 0.1m * value;
         }
         public void DecrementValue() {
             if(ModeVZT3) {

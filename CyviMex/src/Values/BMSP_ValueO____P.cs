@@ -17,7 +17,7 @@ namespace CyviMex.Values {
         /// </summary>
         public override int ValueInt {
             get => (int)(Value * 10);
-            set => Value = 0.1m * (decimal)value;
+            set => Value = 0.1m * value;
         }
         /// <summary>
         /// Same scaling as the ValueInt getter, in a form usable as a converter.

@@ -271,7 +271,7 @@ namespace CyviMex.Values
                 uint b = (uint)(buf[0] << 16 | buf[1] << 8 | buf[2]);
                 uint e = (uint)(buf[3] << 8 | buf[4]);
 
-                lock (this) { tValue = (decimal)b + (0.001m * e); }
+                lock (this) { tValue = b + (0.001m * e); }
 
                 InvokeValueChanged();
             }
@@ -445,8 +445,8 @@ namespace CyviMex.Values
                             ushort kolv = (ushort)(item.kolV[0] | (item.kolV[1] << 8));
                             int kols = (item.kolS[0]) | (item.kolS[1] << 8) | (item.kolS[2] << 16);
 
-                            double diamC = ((double)kolv) / factorB;
-                            double diamR = ((double)kols) / factor;
+                            double diamC = kolv / factorB;
+                            double diamR = kols / factor;
 
                             // The diameter is accepted only when both encodings agree within 1.1;
                             // otherwise parsing fails.
@@ -511,14 +511,14 @@ namespace CyviMex.Values
             {
                 // 0x00  VAR_UINT_8[2] Длина области расширения в байтах
                 // 0x04  VAR_UINT_8[2] Область расширения
-                if (_comm.SPILIB_DoPacket(DevIdx, (byte)0x00, (ushort)0x0005, ref tmpExtLen, 2) && (tmpExtLen[1] > buf.Length))
+                if (_comm.SPILIB_DoPacket(DevIdx, 0x00, 0x0005, ref tmpExtLen, 2) && (tmpExtLen[1] > buf.Length))
                 {
                     if (tmpExtData == null || (tmpExtData.Length != tmpExtLen[1] - buf.Length))
                     {
                         tmpExtData = new byte[tmpExtLen[1] - buf.Length];
                     }
 
-                    if (!_comm.SPILIB_DoPacket(DevIdx, (byte)0x04, (ushort)0x0004, ref tmpExtData, 2))
+                    if (!_comm.SPILIB_DoPacket(DevIdx, 0x04, 0x0004, ref tmpExtData, 2))
                     {
                         b = false;
                     }
