@@ -929,8 +929,7 @@ namespace CyviMex.SV3G
             {
                 foreach (var e in _element.ThrowIfNoElements("Udaj"))
                 {
-                    Udaj u = CreateUdaj(e, _SV3G);
-                    Add(u);
+                    Add(CreateUdaj(e, _SV3G));
                 }
             }
         }

@@ -152,17 +152,14 @@ namespace CyviMex.SV3G {
 			XElement DGNE = XDoc.Root.ThrowIfNotSingleElement("DGN");
 			foreach (XElement itemE in DGNE.ThrowIfNoElements("StDGN")) {
 				// Receives this object so it can record non-fatal problems through AddWarning.
-				DefStDGN me = new DefStDGN(itemE, this);
-				DefStDGN.Add(me);
+				DefStDGN.Add(new DefStDGN(itemE, this));
 			}
 			foreach (XElement itemE in DGNE.ThrowIfNoElements("CmdDGN")) {
-				DefCmdDGN me = new DefCmdDGN(itemE);
-				DefCmdDGN.Add(me);
+				DefCmdDGN.Add(new DefCmdDGN(itemE));
 			}
 			// SeqCmdDGN is optional, unlike StDGN and CmdDGN.
 			foreach (XElement itemE in DGNE.Elements("SeqCmdDGN")) {
-				DefSeqCmdDGN me = new DefSeqCmdDGN(itemE);
-				DefSeqCmdDGN.Add(me);
+				DefSeqCmdDGN.Add(new DefSeqCmdDGN(itemE));
 			}
 
 			XElement ModulesE = XDoc.Root.ThrowIfNotSingleElement("Modules");

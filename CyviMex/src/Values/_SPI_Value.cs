@@ -417,9 +417,7 @@ namespace CyviMex.Values
 
         private bool ParseBuf(ref _ValueStruct tValueNew, byte[] _buf)
         {
-            var b = (uint)_buf.Length;
-
-            switch (b)
+            switch ((uint)_buf.Length)
             {
                 case CFG_BYTESv1_SIZE:
                     {
