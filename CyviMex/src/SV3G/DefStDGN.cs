@@ -118,7 +118,7 @@ namespace CyviMex.SV3G
         base(_element)
         {
             // The ID has to fit in 16 bits.
-            if (ID > 65535)
+            if (ID > ushort.MaxValue)
                 throw _element.MakeException("ID out of range");
 
             string s = _element.ThrowIfNoAttribute(nameof(Vycitavanie)).Value;

@@ -77,7 +77,7 @@ namespace CyviMex.TasksBMSP
             {
                 // With no session given, one is created addressed to an invalid node; the real
                 // master id is set once the bus is processing.
-                SessionX99 = CommBMSP.AddSession(EPacketType.REQ, 0, NodeID.Invalid, CommBMSP.MyID, 10, true, new X99(), new X99());
+                SessionX99 = CommBMSP.AddSession(EPacketType.REQ, 0, NodeID.Invalid, CommBMSP.MyID, X99.Size, true, new X99(), new X99());
             }
 
             X99A = (X99)SessionX99.ObjectDataIn;
