@@ -123,7 +123,7 @@ namespace CyviMex.SV3G {
 			}
 
 			//własny hash - niezależny od zmian w formatowaniu
-			reader = cw(XDoc.Root).CreateReader();
+			reader = CopyElement(XDoc.Root).CreateReader();
 			reader.MoveToContent();
 			bytes = new UTF8Encoding().GetBytes(reader.ReadInnerXml());
 			SHA1Managed sha1 = new SHA1Managed();
@@ -217,8 +217,8 @@ namespace CyviMex.SV3G {
 		/// Rebuilds the element recursively with the same name, attributes and nodes, to feed the
 		/// format-independent hash.
 		/// </summary>
-		internal static XElement cw(XElement element) {
-			return new XElement(element.Name, element.Attributes(), from n in element.Nodes() let e = n as XElement select e != null ? cw(e) : n);
+		internal static XElement CopyElement(XElement element) {
+			return new XElement(element.Name, element.Attributes(), from n in element.Nodes() let e = n as XElement select e != null ? CopyElement(e) : n);
 		}
 	}
 }
