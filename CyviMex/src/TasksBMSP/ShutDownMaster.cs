@@ -41,7 +41,7 @@ namespace CyviMex.TasksBMSP
         private const long Timeout = 5000;
         private const long StartingTimeout = 2000;
 
-        private X99 X99A, X99B;
+        private X99 X99In, X99Out;
 
         private volatile ShutDownMasterState __PROPERTY_State;
 
@@ -80,16 +80,16 @@ namespace CyviMex.TasksBMSP
                 SessionX99 = CommBMSP.AddSession(EPacketType.REQ, 0, NodeID.Invalid, CommBMSP.MyID, X99.Size, true, new X99(), new X99());
             }
 
-            X99A = (X99)SessionX99.ObjectDataIn;
-            X99B = (X99)SessionX99.ObjectDataOut;
+            X99In = (X99)SessionX99.ObjectDataIn;
+            X99Out = (X99)SessionX99.ObjectDataOut;
 
             // The session stays disabled until the first Processing callback so no request leaves
             // before the target is known.
             SessionX99.Enabled = false;
             SessionX99.SetErrorHandling(1, 32, 32, 32);
 
-            X99B.Value = 0;
-            X99B.pEnF = false;
+            X99Out.Value = 0;
+            X99Out.pEnF = false;
 
             // Timed and reset before subscribing, so a callback that comes at once neither sees
             // the previous attempt's time nor has its Done cleared.
@@ -139,8 +139,8 @@ namespace CyviMex.TasksBMSP
             Detach();
 
             // Clears the request flags so the session stops asking for shutdown.
-            X99B.EnPrSlave = false;
-            X99B.pEnF = false;
+            X99Out.EnPrSlave = false;
+            X99Out.pEnF = false;
 
             State = ShutDownMasterState.Done;
 
@@ -198,8 +198,8 @@ namespace CyviMex.TasksBMSP
                                 SessionX99.Served = false;
                                 SessionX99.srcNodeAll = CommBMSP.MasterID;
 
-                                X99B.pEnF = false;
-                                X99B.Value = 0;
+                                X99Out.pEnF = false;
+                                X99Out.Value = 0;
 
                                 State = ShutDownMasterState.QuerySent;
                             }
@@ -211,14 +211,14 @@ namespace CyviMex.TasksBMSP
                                 {
                                     // The master must reply with both flags set to show it can
                                     // take the request; otherwise it is reported as unsupported.
-                                    if (!X99A.pEnF || !X99A.EnPrSlave)
+                                    if (!X99In.pEnF || !X99In.EnPrSlave)
                                     {
                                         OnDone(ShutDownMasterResult.NotSupported);
                                         return;
                                     }
 
-                                    X99B.pEnF = true;
-                                    X99B.EnPrSlave = true;
+                                    X99Out.pEnF = true;
+                                    X99Out.EnPrSlave = true;
 
                                     State = ShutDownMasterState.RequestSent;
                                 }
