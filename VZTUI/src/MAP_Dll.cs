@@ -164,14 +164,14 @@ namespace VZTUI
 		/// </summary>
 		public static void /*IDLLAccessor.*/ RunModule()
 		{
-			void Application_ThreadException(Object sender, ThreadExceptionEventArgs x)
+			void Application_ThreadException(Object sender, ThreadExceptionEventArgs e)
 			{
-				LogException("C# unhandled exception", x.Exception);
+				LogException("C# unhandled exception", e.Exception);
 			}
 
-			void CurrentDomain_UnhandledException(Object sender, UnhandledExceptionEventArgs an)
+			void CurrentDomain_UnhandledException(Object sender, UnhandledExceptionEventArgs e)
 			{
-				LogException("C# unhandled exception", an.ExceptionObject as Exception);
+				LogException("C# unhandled exception", e.ExceptionObject as Exception);
 			}
 
 			void RunModuleThread()
