@@ -190,7 +190,7 @@ namespace VZTUI
 					if ((WritableContext.MainForm = ModuleSpecific_GetMainForm()) == null)
 						return;
 
-					(MainForm).Text = MainForm.Text + " - " + InterfaceMAP.GetName(PC_ID);
+					MainForm.Text = MainForm.Text + " - " + InterfaceMAP.GetName(PC_ID);
 
 					if (MainForm.HelpRequestedDefaultMAP)
 						MainForm.HelpRequested += (_Sender, _EventArgs) =>
