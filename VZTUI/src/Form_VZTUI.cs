@@ -362,8 +362,8 @@ namespace VZTUI {
             // The list is cleared and refilled on every opening, so it shows the cables present at
             // that moment.
             this.menuitemTS_ChooseATM.DropDownItems.Clear();
-            foreach (ATM_Lib.ATM._Info anatominfo in this.Comm_BMSP.GetAvailableATM(true, false)) {
-                _ = this.menuitemTS_ChooseATM.DropDownItems.Add(anatominfo.SN, null, this.menuitemTS_ChooseATM_SelectCable);
+            foreach (ATM_Lib.ATM._Info infoATM in this.Comm_BMSP.GetAvailableATM(true, false)) {
+                _ = this.menuitemTS_ChooseATM.DropDownItems.Add(infoATM.SN, null, this.menuitemTS_ChooseATM_SelectCable);
             }
         }
 
