@@ -459,9 +459,9 @@ namespace VZTUI {
         }
 
         /// <summary>
-        /// When i is 0 and s is not empty, the last character of s is dropped. Any other case shows
+        /// When _nPort is 0 and _sn is not empty, the last character of _sn is dropped. Any other case shows
         /// "-".
         /// </summary>
-        private void Comm_ProcessConnect(int i, string s) => this.SafeInvoke(() => this.labelTS_ATM.Text = "ATM: " + ((i == 0 && !string.IsNullOrEmpty(s)) ? s.Substring(0, s.Length - 1) : "-"));
+        private void Comm_ProcessConnect(int _nPort, string _sn) => this.SafeInvoke(() => this.labelTS_ATM.Text = "ATM: " + ((_nPort == 0 && !string.IsNullOrEmpty(_sn)) ? _sn.Substring(0, _sn.Length - 1) : "-"));
     }
 }
