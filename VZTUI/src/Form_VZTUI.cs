@@ -66,7 +66,7 @@ namespace VZTUI {
 
             // This is the global session, with address 255 going by the field name. Its error
             // handling and data are set once here.
-            this.SessionGlobal_255 = this.Comm_BMSP.AddSessionUDP(EPacketType.Short, 30, 255, 50, false, 0xC9);
+            this.SessionGlobal_255 = this.Comm_BMSP.AddSessionUDP(EPacketType.Short, CommVZT.NodeID_Master, NodeID.Broadcast, 50, false, 0xC9);
             this.SessionGlobal_255.SetErrorHandling(1, 16, 16, 16);
             this.SessionGlobal_255.setData(new byte[] { 7 });
 
@@ -292,7 +292,7 @@ namespace VZTUI {
             }
             // InitMaster runs after the cable filter is set, so the first connection uses the
             // chosen cable.
-            this.Comm_BMSP.InitMaster(30, 1, 2, 0, 38400);  //inicializace celého komunikačního subsystému Comm_BMSP
+            this.Comm_BMSP.InitMaster(CommVZT.NodeID_Master, 1, 2, 0, 38400);  //inicializace celého komunikačního subsystému Comm_BMSP
             // Called once by hand so that the enabled state of the controls matches the link
             // before the first event arrives.
             OnVZTActiveChanged(this, EventArgs.Empty);
