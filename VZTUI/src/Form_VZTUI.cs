@@ -433,10 +433,10 @@ namespace VZTUI {
                         }
                     }
                     void ShowStatus() {
-                        CyviMex.SV3G.Napoveda.Hodnota r = MAP_Dll.SV3G.Napovedy.GetHodnota("StatusModul", this.CommVZT.Status, MAP_Dll.Rights, null);
+                        CyviMex.SV3G.Napoveda.Hodnota hodnota = MAP_Dll.SV3G.Napovedy.GetHodnota("StatusModul", this.CommVZT.Status, MAP_Dll.Rights, null);
                         // Appends the localized text when there is one, so status 5 with text
                         // "Run" reads "5: Run" and with no text reads "5".
-                        this.labelTS_StateVZT.Text = $"{this.CommVZT.Status}{((string.IsNullOrEmpty(r?.LngText(MAP_Dll.LangID))) ? "" : ": " + r.LngText(MAP_Dll.LangID))}";
+                        this.labelTS_StateVZT.Text = $"{this.CommVZT.Status}{((string.IsNullOrEmpty(hodnota?.LngText(MAP_Dll.LangID))) ? "" : ": " + hodnota.LngText(MAP_Dll.LangID))}";
                     }
                 });
             } finally {
