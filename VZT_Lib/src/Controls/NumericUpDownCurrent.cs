@@ -95,9 +95,9 @@ namespace VZT_Lib.Controls
         private void OnBMSPValueChanged(object _s, EventArgs _e)
         {
             if (m_value != null)
-                this.SafeInvokeTimeout(dw, 1000);
+                this.SafeInvokeTimeout(ShowValue, 1000);
             // Shown value is the stored one times three halves, e.g. 2.0 stored shows 3.0.
-            decimal dw() => Value = AdjustForCompensation ? m_value.Value * 3 / 2 : m_value.Value;
+            decimal ShowValue() => Value = AdjustForCompensation ? m_value.Value * 3 / 2 : m_value.Value;
         }
     }
 }
