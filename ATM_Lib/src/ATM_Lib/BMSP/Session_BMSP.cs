@@ -30,9 +30,9 @@ public class Session_BMSP
 	[return: MarshalAs(UnmanagedType.U1)]
 	public bool setDataMarshalled(object _obj)
 	{
-		bool flag = ((DataStruct)_obj).ArrayFromStruct(out byte[] buf);
+		bool ok = ((DataStruct)_obj).ArrayFromStruct(out byte[] buf);
 		setData(buf);
-		return flag;
+		return ok;
 	}
 
 	/// <summary>
